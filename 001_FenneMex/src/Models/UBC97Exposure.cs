@@ -1,0 +1,11 @@
+namespace FenneMex.Models;
+
+public enum UBC97Exposure
+{
+   [LocalizedDescription("ExposureB")]
+   ExposureB,
+   [LocalizedDescription("ExposureC")]
+   ExposureC,
+   [LocalizedDescription("ExposureD")]
+   ExposureD
+}

@@ -1,0 +1,8 @@
+namespace RalsaLio.Messages;
+
+/// <summary>
+/// Describes a RefreshAllMessages.
+/// </summary>
+public class RefreshAllMessage
+{
+}
