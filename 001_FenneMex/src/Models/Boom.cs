@@ -3,7 +3,6 @@ using UnitsNet;
 using UnitsNet.Units;
 using FenneMex.Enumerations;
 using FenneMex.Extensions;
-using FenneMex.Utility.Exceptions;
 
 namespace FenneMex.Models;
 

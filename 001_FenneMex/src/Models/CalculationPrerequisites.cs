@@ -1,6 +1,6 @@
 using UnitsNet;
 using UnitsNet.Units;
-using static FenneMex.Enumerations;
+using FenneMex.Enumerations;
 
 namespace FenneMex.Models
 {

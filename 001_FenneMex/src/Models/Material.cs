@@ -1,4 +1,3 @@
-using KeyVerify.Encoding;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -1,4 +1,3 @@
-using KeyCommon;
 using System;
 using System.Runtime.CompilerServices;
 using System.Windows.Markup;

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using FenneMex.Enumerations;
 using FenneMex.Extensions;
-using FenneMex.Interfaces;
+using UnitsNet.Units;
 
 namespace FenneMex.Models;
 
@@ -441,7 +441,7 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
     {
         // Mass times g is converted to pound-force. Converting 1 lb of mass this way gives about 1
         // lbf, since 9.81 is close to standard gravity.
-        return (MassOfGivenLength(length) * gravity).ToUnit(ForceUnit.Pound);
+        return (MassOfGivenLength(length) * gravity).ToUnit(ForceUnit.PoundForce);
     }
 
     /// <summary>
@@ -462,7 +462,7 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
     /// <returns></returns>
     public Force WeightOfIceOnGivenLength(Length iceThickness, Length length)
     {
-        return (MassOfIceOnGivenLength(iceThickness, length) * gravity).ToUnit(ForceUnit.Pound);
+        return (MassOfIceOnGivenLength(iceThickness, length) * gravity).ToUnit(ForceUnit.PoundForce);
     }
 
     /// <summary>

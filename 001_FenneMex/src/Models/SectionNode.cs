@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Swordfish.NET.Collections.Auxiliary;
 using TreeCollections;
-using TreeCollections.Axes;
 using UnitsNet;
 using UnitsNet.Units;
 using FenneMex.Enumerations;

@@ -3,7 +3,6 @@ using System.Diagnostics.Contracts;
 using TreeCollections;
 using UnitsNet;
 using UnitsNet.Units;
-using FenneMex.Models.Enums;
 
 namespace FenneMex.Models
 {

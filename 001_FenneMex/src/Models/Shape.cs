@@ -4,7 +4,6 @@ using Ardalis.SmartEnum;
 using UnitsNet;
 using UnitsNet.Units;
 using FenneMex.Extensions;
-using FenneMex.Models.Attributes;
 using FenneMex.Properties;
 
 namespace FenneMex.Models

@@ -1,3 +1,7 @@
+using System.Linq;
+using Swordfish.NET.Collections;
+using UnitsNet;
+using FenneMex.Models;
 using FenneMex.Services.Files;
 
 namespace FenneMex.Services.Files;
@@ -26,4 +30,33 @@ public class MissingMaterialEventArgs : EventArgs
     /// </summary>
     public Models.Material SelectedMaterial { get; set; } = null!;
     public Models.Material NewMaterial { get; set; } = null!;
+}
+
+/// <summary>
+/// The choice when a loaded file names an unknown material.
+/// </summary>
+public enum MissingMaterialAction
+{
+   Skip,
+   SelectAnExistingMaterial,
+   AddNewMaterial
+}
+
+/// <summary>
+/// The materials and tubes that loaded files are matched against.
+/// </summary>
+public interface IMaterialTubeRepository
+{
+   ConcurrentObservableCollection<Material> Materials { get; }
+   ConcurrentObservableCollection<Tube> Tubes { get; }
+   /// <summary>
+   /// Add and resolve a missing entry using defaultAction.
+   /// </summary>
+   Material AddMaterial(Material material, MissingMaterialAction defaultAction = MissingMaterialAction.Skip);
+   Tube AddTube(Tube tube, MissingTubeAction defaultAction = MissingTubeAction.Skip);
+}
+
+public interface ISaveStrategy
+{
+   void Save(string filePath, Antenna antenna);
 }

@@ -2,11 +2,10 @@
 
 using System.Globalization;
 using UnitsNet;
-using FenneMex.Constants;
 using FenneMex.Enumerations;
 using FenneMex.Models;
-using FenneMex.Providers;
-using FenneMex.Services.Interfaces;
+using static FenneMex.Services.DataService<FenneMex.Models.Antenna>;
+using static FenneMex.Services.Files.FileStrategyBase;
 
 #endregion
 
@@ -119,7 +118,7 @@ internal sealed class STMFileStrategyV2_0(IMaterialTubeRepository repository, Fi
     public void Save(string filePath, Antenna antenna)
     {
         // MeasurementSystem is set from the current region before any value is written.
-        MeasurementSystem = Static.CurrentRegion.IsMetric ? MeasurementSystem.metric : MeasurementSystem.us;
+        MeasurementSystem = Static.CurrentRegion.IsMetric ? MeasurementSystem.Metric : MeasurementSystem.English;
         var pad = string.Empty.PadRight(4);
         using (var writer = new StreamWriter(filePath))
         {

@@ -1,6 +1,7 @@
 using System.Globalization;
 using FenneMex.Enumerations;
 using FenneMex.Models;
+using static FenneMex.Services.Files.FileStrategyBase;
 
 namespace FenneMex.Services.Files.STM;
 
@@ -161,7 +162,7 @@ internal sealed class STMFileStrategyV2_1(IMaterialTubeRepository repository, Fi
     {
         // Sets the measurement system from the current region for this save; the numbers
         // themselves are still written with the invariant culture.
-        MeasurementSystem = Static.CurrentRegion.IsMetric ? MeasurementSystem.Metric : MeasurementSystem.Imperial;
+        MeasurementSystem = Static.CurrentRegion.IsMetric ? MeasurementSystem.Metric : MeasurementSystem.English;
         // When formatting text for the file, we need to use an 'Invariant' culture to ensure expected results.
 
         string padding = string.Empty.PadRight(4);
