@@ -1,5 +1,5 @@
 // Stand-in for the package QuestPDF (used by FenneMex Models/BillOfMaterials*.cs): text in runs of
-// regular or semibold 12 pt type, wrapped at word boundaries to the width it gets and drawn as real
+// regular or semibold 10 pt type, wrapped at word boundaries to the width it gets and drawn as real
 // text (the PDF keeps it extractable). Long text breaks between lines across pages.
 using System.Text.RegularExpressions;
 using SkiaSharp;
@@ -15,7 +15,7 @@ internal sealed class TextRun(string text, Func<PageContext, string>? value = nu
 
 internal sealed partial class TextElement(List<TextRun> runs, int skip = 0, int take = int.MaxValue) : Element
 {
-    const float FontSize = 12;
+    const float FontSize = 10;
     static readonly SKTypeface Regular = SKTypeface.FromFamilyName(null, SKFontStyle.Normal);
     static readonly SKTypeface SemiBold = SKTypeface.FromFamilyName(null,
         new SKFontStyle(SKFontStyleWeight.SemiBold, SKFontStyleWidth.Normal, SKFontStyleSlant.Upright));
