@@ -61,12 +61,14 @@ namespace RalsaLio
 
             // Registered once for every TextBox in the application, so the focus handler applies
             // to all of them.
-            EventManager.RegisterClassHandler(typeof(TextBox), GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
+            EventManager.RegisterClassHandler(typeof(TextBox), UIElement.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
 
             base.OnStartup(e);
             SetupExceptionHandling();
             CheckFolders();
         }
+
+        private void TextBox_GotFocus(object sender, RoutedEventArgs e) => (sender as TextBox)?.SelectAll();
 
         private void SetupExceptionHandling()
         {

@@ -20,11 +20,14 @@ public sealed class Boom : YMBase, IDisposable
         this.calculationPrerequisites = calculationPrerequisites;
 
         // A new boom starts with one empty section and one default element. Elements is set before
-        // Sections, because the BoomSections constructor receives callbacks that read Elements.
+        // Sections, because the BoomSections constructor receives callbacks that read Elements. The
+        // default element is then added through WithElement, so that its changes recalculate the
+        // boom like those of any other element.
         SectionNode sectionNode = new(new Section());
         Element element = new(calculationPrerequisites);
-        Elements = [element];
+        Elements = [];
         Sections = new BoomSections(sectionNode, calculationPrerequisites, MakeEachElementLocationValid, ElementPointLoads);
+        WithElement(element);
     }
 
     #region Public Properties

@@ -180,7 +180,8 @@ public sealed class BoomSections : Sections, IPhysicalSections, IEquatable<BoomS
 	{
 		get
 		{
-			return PhysicalSections.BendingMomentVertical(CalculationPrerequisites, Length.Zero);
+			// Mechanical sections follow each other from the origin; physical ones may overlap.
+			return MechanicalSections.BendingMomentVertical(CalculationPrerequisites, Length.Zero);
 		}
 	}
 

@@ -37,7 +37,7 @@ namespace FenneMex.Models {
         public Length UnitLength {
             get => unitLength;
             private set {
-                if (unitLength < Length.Zero) {
+                if (value < Length.Zero) {
                     throw new ArgumentOutOfRangeException(nameof(UnitLength), "UnitCost UnitLength cannot be less than 0.0");
                 }
                 // Always stored in feet, so 144 in is kept as 12 ft.

@@ -75,6 +75,11 @@ namespace FenneMex.Services
         #region Fields
 
         private readonly static HttpClient Client = new();
+        /// <summary>
+        /// The scheme, host and port of the tubing catalog service. The requests build their own
+        /// path and query on it.
+        /// </summary>
+        public static Uri CatalogServiceAddress { get; set; } = new("https://api.soldaza.com");
         private bool disposed;
         private Antenna antenna = null!;
         private ConcurrentObservableCollection<Material> materials = [];
@@ -264,10 +269,11 @@ namespace FenneMex.Services
                 Antenna = ((ILoadStrategy)strategy).Load(filePath);
             }
 
-            // If we're not licensed, then keep only the first three boom elements
+            // If we're not licensed, then keep only the first three boom elements (removed through
+            // the boom, so its results are worked out again without them)
             while (!isLicensed && Antenna.Boom.Elements.Count > 3)
             {
-                Antenna.Boom.Elements.RemoveAt(3);
+                Antenna.Boom.WithoutElement(Antenna.Boom.Elements[3]);
             }
 
             return Antenna;
@@ -406,7 +412,9 @@ namespace FenneMex.Services
                     var getRALDEVANItemTask = Task.Run(async () => await GetRALDEVANItem(sku, cancellationTokenSource.Token));
                     getRALDEVANItemTask.Wait();
                     RALDEVANItem item = getRALDEVANItemTask.Result;
-                    AddRALDEVANItem(item);
+                    // Items are added one at a time: two items of one material or tube arriving
+                    // together would each find it missing and both add it.
+                    lock (tubes) AddRALDEVANItem(item);
                 });
             }
             finally
@@ -746,7 +754,7 @@ namespace FenneMex.Services
             // Apply license restriction
             while (!isLicensed && Antenna.Boom.Elements.Count > 3)
             {
-                Antenna.Boom.Elements.RemoveAt(3);
+                Antenna.Boom.WithoutElement(Antenna.Boom.Elements[3]);
             }
 
             progress?.Report("Complete");
@@ -813,10 +821,8 @@ namespace FenneMex.Services
 
         private static async Task<IEnumerable<string>> GetRALDEVANSkus(CancellationToken cancellationToken)
         {
-            UriBuilder uriBuilder = new()
+            UriBuilder uriBuilder = new(CatalogServiceAddress)
             {
-                Scheme = "https",
-                Host = "api.soldaza.com",
                 Path = "/api/rest/v1/api/YOUR-API-KEY",
                 Query = "sku=all"
             };
@@ -842,10 +848,8 @@ namespace FenneMex.Services
 
         private static async Task<RALDEVANItem> GetRALDEVANItem(string sku, CancellationToken cancellationToken)
         {
-            UriBuilder uriBuilder = new()
+            UriBuilder uriBuilder = new(CatalogServiceAddress)
             {
-                Scheme = "https",
-                Host = "api.soldaza.com",
                 Path = "/api/rest/v1/api/YOUR-API-KEY",
                 Query = $"sku={sku}"
             };
@@ -920,7 +924,7 @@ namespace FenneMex.Services
                 // The stored material is looked up by name after the add, so tubes are linked to
                 // the repository's instance. That may be an existing entry that differs in values
                 // from the one read from the file.
-                AddMaterial(currentMaterial);
+                AddMaterial(currentMaterial, MissingMaterialAction.AddNewMaterial);
                 Material? material = Materials.FirstOrDefault(m => m.Name.Equals(currentMaterial.Name, StringComparison.OrdinalIgnoreCase));
 
                 currentString = sr.ReadLine();
@@ -1036,7 +1040,7 @@ namespace FenneMex.Services
                     Part part = new(new UnitCost(currentCostPerFoot, currentLength), notes);
 
                     Tube currentTube = TubeFactory.Create(currentShape, material!, currentXExtent, currentYExtent, currentRadialThickness);
-                    AddTube(currentTube);
+                    AddTube(currentTube, MissingTubeAction.AddNewTube);
                     // The part is attached to the instance stored in Tubes, not to currentTube, so
                     // it is included in the next save.
                     _ = Tubes.Where(tube => tube.Equals(currentTube)).First().WithPart(part);
@@ -1228,7 +1232,7 @@ namespace FenneMex.Services
                 IEnumerable<Tube> matches = Tubes.Where(tube => tube.Equals(newItem));
                 if (!matches.Any())
                 {
-                    AddTube(newItem);
+                    AddTube(newItem, MissingTubeAction.AddNewTube);
                 }
                 else
                 {
@@ -1321,7 +1325,6 @@ namespace FenneMex.Services
             if (disposing)
             {
                 antenna?.Dispose();
-                Client?.Dispose();
             }
 
             disposed = true;

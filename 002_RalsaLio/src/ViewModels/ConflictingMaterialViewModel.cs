@@ -55,7 +55,7 @@ namespace RalsaLio.ViewModels
         [RelayCommand]
         private void UseExisting()
         {
-            SelectedAction = ConflictingMaterialAction.UseExisting;
+            SelectedAction = ConflictingMaterialAction.UseExistingMaterial;
             DialogResult = true;
             CloseDialog?.Invoke();
         }
@@ -63,7 +63,7 @@ namespace RalsaLio.ViewModels
         [RelayCommand(CanExecute = nameof(CanUpdateWithFile))]
         private void UpdateWithFile()
         {
-            SelectedAction = ConflictingMaterialAction.UpdateWithFile;
+            SelectedAction = ConflictingMaterialAction.UpdateWithFileValues;
             DialogResult = true;
             CloseDialog?.Invoke();
         }

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using UnitsNet;
 using RalsaLio.Properties;
-using FenneMex.Calculations;
 using FenneMex.Models;
 using static UnitsNet.Units.LengthUnit;
 

@@ -1132,7 +1132,7 @@ namespace RalsaLio.ViewModels
                 // A cached Select choice only overwrites SelectedMaterial when a material was
                 // actually stored. Otherwise the event keeps whatever SelectedMaterial it arrived
                 // with.
-                if (decision.Action == MissingMaterialAction.Select && decision.SelectedMaterial != null)
+                if (decision.Action == MissingMaterialAction.SelectAnExistingMaterial && decision.SelectedMaterial != null)
                 {
                     e.SelectedMaterial = decision.SelectedMaterial;
                 }
@@ -1150,7 +1150,7 @@ namespace RalsaLio.ViewModels
                 var dialogResult = dialogService.ShowDialog(this, vm);
                 
                 // Any result other than true, including null from closing the window, is cached as
-                // DoNothing. Later events for the same material name in this load then repeat that
+                // Skip. Later events for the same material name in this load then repeat that
                 // choice without asking again.
                 if (dialogResult == true)
                 {
@@ -1159,10 +1159,10 @@ namespace RalsaLio.ViewModels
                 }
                 else
                 {
-                    // User cancelled the dialog - treat as "do nothing" to abort the load
-                    e.Action = MissingMaterialAction.DoNothing;
-                    // Cache the "do nothing" decision so we don't prompt again if LoadAsync is called again
-                    missingMaterialDecisions[decisionKey] = (MissingMaterialAction.DoNothing, null);
+                    // User cancelled the dialog - skip the material; the load goes on without it
+                    e.Action = MissingMaterialAction.Skip;
+                    // Cache the "skip" decision so we don't prompt again if LoadAsync is called again
+                    missingMaterialDecisions[decisionKey] = (MissingMaterialAction.Skip, null);
                 }
             });
         }
@@ -1217,7 +1217,7 @@ namespace RalsaLio.ViewModels
                 
                 // Both checks must pass: the window's own dialog result and the view model's flag.
                 // Any other outcome, including closing the window, counts as a cancel and falls to
-                // TakeFileCopy.
+                // Skip.
                 if (dialogResult == true && window.ViewModel.DialogResult)
                 {
                     // Get the user's choice from the window's ViewModel
@@ -1227,14 +1227,11 @@ namespace RalsaLio.ViewModels
                 }
                 else
                 {
-                    // User cancelled the dialog - default to TakeFileCopy to continue loading
-                    // We default to TakeFileCopy rather than DoNothing because:
-                    // 1. DoNothing would abort the entire file load operation
-                    // 2. TakeFileCopy is a safer default that allows the load to proceed
-                    // 3. The user intentionally cancelled, so they may not want to lose the file's material data
-                    e.Action = ConflictingMaterialAction.TakeFileCopy;
-                    // Cache the cancellation as TakeFileCopy so we don't prompt again for this material
-                    conflictingMaterialDecisions[e.MaterialName] = ConflictingMaterialAction.TakeFileCopy;
+                    // User cancelled the dialog - Skip leaves the catalogue as it is and the load
+                    // goes on with the stored material
+                    e.Action = ConflictingMaterialAction.Skip;
+                    // Cache the cancellation as Skip so we don't prompt again for this material
+                    conflictingMaterialDecisions[e.MaterialName] = ConflictingMaterialAction.Skip;
                 }
             });
         }

@@ -1,12 +1,10 @@
 using CommunityToolkit.Mvvm.Input;
-using RalsaLio.Dialogs;
 using MvvmDialogs;
 using Swordfish.NET.Collections;
 using FenneMex.Models;
 using System.Linq;
 using RalsaLio.Properties;
 using FenneMex.Services.Files;
-using FenneMex.DataProviders;
 
 namespace RalsaLio.ViewModels
 {
@@ -166,7 +164,7 @@ namespace RalsaLio.ViewModels
             if (dialogService.ShowDialog(this, addMaterialDialogViewModel) == true)
             {
                 // Material confirmed in the dialog always goes through the add-new path.
-                AntennaDataService.AddMaterial(addMaterialDialogViewModel.Material, MissingMaterialAction.AddNew);
+                AntennaDataService.AddMaterial(addMaterialDialogViewModel.Material, MissingMaterialAction.AddNewMaterial);
                 RefreshAfterSave();
             }
         }

@@ -34,7 +34,7 @@ namespace RalsaLio.ViewModels
         private Material selectedExistingMaterial;
 
         [ObservableProperty]
-        private MissingMaterialAction selectedAction = MissingMaterialAction.AddNew;
+        private MissingMaterialAction selectedAction = MissingMaterialAction.AddNewMaterial;
 
         private bool? dialogResult;
 
@@ -91,7 +91,7 @@ namespace RalsaLio.ViewModels
             // Without a selected material the command does nothing and the dialog stays open.
             if (SelectedExistingMaterial != null)
             {
-                eventArgs.Action = MissingMaterialAction.SelectExisting;
+                eventArgs.Action = MissingMaterialAction.SelectAnExistingMaterial;
                 eventArgs.SelectedMaterial = SelectedExistingMaterial;
                 DialogResult = true;
             }
@@ -108,7 +108,7 @@ namespace RalsaLio.ViewModels
             // The new material is taken directly from the form values as they stand.
             Material newMaterial = new(MaterialName, Density, YieldStrength, ModulusOfElasticity);
 
-            eventArgs.Action = MissingMaterialAction.AddNew;
+            eventArgs.Action = MissingMaterialAction.AddNewMaterial;
             eventArgs.NewMaterial = newMaterial;
             DialogResult = true;
         }
@@ -143,10 +143,10 @@ namespace RalsaLio.ViewModels
                 case MissingMaterialAction.Skip:
                     Skip();
                     break;
-                case MissingMaterialAction.SelectExisting:
+                case MissingMaterialAction.SelectAnExistingMaterial:
                     SelectExisting();
                     break;
-                case MissingMaterialAction.AddNew:
+                case MissingMaterialAction.AddNewMaterial:
                     AddNew();
                     break;
             }
@@ -158,8 +158,8 @@ namespace RalsaLio.ViewModels
             return SelectedAction switch
             {
                 MissingMaterialAction.Skip => true,
-                MissingMaterialAction.SelectExisting => CanSelectExisting(),
-                MissingMaterialAction.AddNew => CanAddNew(),
+                MissingMaterialAction.SelectAnExistingMaterial => CanSelectExisting(),
+                MissingMaterialAction.AddNewMaterial => CanAddNew(),
                 _ => false
             };
         }
@@ -172,7 +172,7 @@ namespace RalsaLio.ViewModels
         {
             if (!isInitializing)
             {
-                SelectedAction = MissingMaterialAction.AddNew;
+                SelectedAction = MissingMaterialAction.AddNewMaterial;
             }
         }
 

@@ -38,7 +38,7 @@ namespace RalsaLio.ViewModels
         /// </summary>
         private bool? dialogResult;
         [ObservableProperty]
-        private MissingTubeAction selectedAction = MissingTubeAction.AddNew;
+        private MissingTubeAction selectedAction = MissingTubeAction.AddNewTube;
         public ConcurrentObservableCollection<Tube> AvailableTubes => availableTubes;
         public bool? DialogResult
         {
@@ -93,7 +93,7 @@ namespace RalsaLio.ViewModels
             // CanExecute. With nothing selected, Ok leaves the dialog open.
             if (SelectedExistingTube != null)
             {
-                eventArgs.Action = MissingTubeAction.SelectExisting;
+                eventArgs.Action = MissingTubeAction.SelectAnExistingTube;
                 eventArgs.SelectedTube = SelectedExistingTube;
                 DialogResult = true;
             }
@@ -113,7 +113,7 @@ namespace RalsaLio.ViewModels
                                                       DimensionY,
                                                       Thickness);
 
-                eventArgs.Action = MissingTubeAction.AddNew;
+                eventArgs.Action = MissingTubeAction.AddNewTube;
                 eventArgs.NewTube = newTube;
                 DialogResult = true;
             }
@@ -139,10 +139,10 @@ namespace RalsaLio.ViewModels
                 case MissingTubeAction.Skip:
                     Skip();
                     break;
-                case MissingTubeAction.SelectExisting:
+                case MissingTubeAction.SelectAnExistingTube:
                     SelectExisting();
                     break;
-                case MissingTubeAction.AddNew:
+                case MissingTubeAction.AddNewTube:
                     AddNew();
                     break;
                 default:

@@ -1,5 +1,4 @@
 using FenneMex.Models;
-using FenneMex.Services.Messages;
 
 namespace RalsaLio.ViewModels
 {

@@ -297,7 +297,7 @@ namespace RalsaLio.ViewModels
                     ? DrawingColorToMediaBrush(Settings.Default.BoomPrimaryColor)
                     : DrawingColorToMediaBrush(Settings.Default.BoomSecondaryColor);
 
-                var tube = TubeVisual3D.TubeVisual3DFactory
+                var tube = RalsaLio.Models.TubeVisual3D.TubeVisual3DFactory
                     .Create(section.Item, color, false, false, 0, 0, DisplayCutawayTubes);
                 Visual3DObjects.Add(tube);
                 n++;
@@ -550,11 +550,11 @@ namespace RalsaLio.ViewModels
                         : DrawingColorToMediaBrush(Settings.Default.ElementTertiaryColor);
                 // Each physical section is drawn twice, the second call passing true for the
                 // mirrored flag, giving both halves of the element from one section list.
-                var tube0 = TubeVisual3D.TubeVisual3DFactory.Create(physicalSections.Item, color, true, false,
+                var tube0 = RalsaLio.Models.TubeVisual3D.TubeVisual3DFactory.Create(physicalSections.Item, color, true, false,
                     elementLocationOnBoom, translateZAmount, DisplayCutawayTubes);
                 Visual3DObjects.Add(tube0);
 
-                var tube1 = TubeVisual3D.TubeVisual3DFactory.Create(physicalSections.Item, color, true, true,
+                var tube1 = RalsaLio.Models.TubeVisual3D.TubeVisual3DFactory.Create(physicalSections.Item, color, true, true,
                     elementLocationOnBoom, translateZAmount, DisplayCutawayTubes);
                 Visual3DObjects.Add(tube1);
                 n++;

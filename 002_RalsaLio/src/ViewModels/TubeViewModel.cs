@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.Input;
 using Swordfish.NET.Collections;
 using UnitsNet;
 using RalsaLio.Messages;
-using FenneMex.Collections;
 using FenneMex.Models;
 using FenneMex.Services;
 

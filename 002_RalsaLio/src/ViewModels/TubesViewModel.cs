@@ -13,7 +13,6 @@ using FenneMex.Models;
 using FenneMex.Services.Files;
 using RalsaLio;
 using UnitsNet;
-using FenneMex.Helpers;
 
 namespace RalsaLio.ViewModels
 {
@@ -159,7 +158,7 @@ namespace RalsaLio.ViewModels
             {
                 // Only runs when the dialog returns true; a cancel or close returns false or null
                 // and adds nothing.
-                AntennaDataService.AddTube(addTubeDialogViewModel.Tube, MissingTubeAction.UseDefault);
+                AntennaDataService.AddTube(addTubeDialogViewModel.Tube, MissingTubeAction.AddNewTube);
                 RefreshAfterSave();
             }
         }
@@ -241,7 +240,7 @@ namespace RalsaLio.ViewModels
             }
             catch (SerializationException serializationException)
             {
-                Messenger.Send(new NotificationMessage($"{Properties.Resources.ThereWasAProblemLoadingTheTubingFromDXEngineeringCom} - {serializationException.Message}"));
+                Messenger.Send(new NotificationMessage($"{Properties.Resources.ThereWasAProblemLoadingTheTubingFromBridaVoCom} - {serializationException.Message}"));
                 throw;
             }
             catch (DirectoryNotFoundException directoryNotFoundException)

@@ -371,6 +371,6 @@ public class YMViewModelBase : ObservableRecipient, INotifyDirtyData
 
     protected async void SaveMaterialsAndTubingAsync()
     {
-        _ = await AntennaDataService.SaveMaterialsAndTubing();
+        await AntennaDataService.SaveMaterialsAndTubing();
     }
 }

@@ -90,16 +90,16 @@ internal sealed class AOFileStrategy : FileStrategyBase, ISaveStrategy
             {
                 // Centered segment from 0 inches to length X1.
                 buffer.AppendLine(
-                    $"1   {center.Value} -{node.Item.Interval.End.Value} 0   {center.Value} {node.Item.Interval.End.Value} 0    {node.Item.Tube.DimensionX}");
+                    $"1   {center.Value} -{node.Item.Interval.End.Value} 0   {center.Value} {node.Item.Interval.End.Value} 0    {node.Item.Tube.DimensionX.Value}");
             }
             else
             {
                 // Normal forward segment.
-                buffer.AppendLine($"1   {center.Value} {node.Item.Interval.Start.Value} 0   {center.Value} {node.Item.Interval.End.Value} 0    {node.Item.Tube.DimensionX}");
+                buffer.AppendLine($"1   {center.Value} {node.Item.Interval.Start.Value} 0   {center.Value} {node.Item.Interval.End.Value} 0    {node.Item.Tube.DimensionX.Value}");
 
                 // Mirrored backward segment.
                 buffer.Insert(0,
-                    $"1   {center.Value} -{node.Item.Interval.End.Value} 0   {center.Value} -{node.Item.Interval.Start.Value} 0    {node.Item.Tube.DimensionX}{Environment.NewLine}");
+                    $"1   {center.Value} -{node.Item.Interval.End.Value} 0   {center.Value} -{node.Item.Interval.Start.Value} 0    {node.Item.Tube.DimensionX.Value}{Environment.NewLine}");
             }
         }
 

@@ -51,15 +51,15 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         writer.WriteLine( antenna.Name ?? string.Empty ); // name
         writer.WriteLine( $"Created: {DateTime.Now:MM-dd-yyyy hh:mm:ss} by RalsaLio" ); // not sure what this is used for.
         // Height is parsed back in feet. Frequency and FOS are written, but Load only reads Height
-        // from this line.
-        writer.WriteLine( $"freq =,{antenna.Freq.Value,7:F3}  FOS =, 1.00  Load Spec = , None,         Height =,{antenna.Height.Value,8:F2}" );
+        // from this line; the blank after "freq =," keeps the pattern matching from 100 MHz up.
+        writer.WriteLine( $"freq =, {antenna.Freq.Value,7:F3}  FOS =, 1.00  Load Spec = , None,         Height =,{antenna.Height.Feet,8:F2}" );
         // The mount point is in inches. The three zeros after Mastplate fill slots that the
         // loader's pattern expects.
         writer.WriteLine( $"Mast Location =, {antenna.Boom.MountPoint.Value,9:F5} Mastplate, 0.00000 0.00000 0.00000" );
         writer.WriteLine( $"Units =, Imperial" );
 
         // boom section details
-        List<SectionNode> boomSections = antenna.Boom.PhysicalSections.Reverse().ToList();
+        List<SectionNode> boomSections = antenna.Boom.PhysicalSections.ToList();
         // The yield strength is written twice, filling both the yield and ultimate columns that
         // LoadBoom tokenizes. This line and the element header need at least one section and one
         // element, because First() throws on an empty sequence.
@@ -70,10 +70,10 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         // boom section breakdown
         foreach ( SectionNode? section in boomSections )
         {
-            // Sections are written in reverse order of PhysicalSections. LoadBoom reads them top
-            // to bottom and builds locations as a running total in that order.
+            // Sections are written in PhysicalSections order with their exposed lengths. LoadBoom
+            // reads them top to bottom and builds locations as a running total in that order.
             writer.WriteLine(
-                $"{section.Item.Tube.DimensionX.Value,7:F3} {section.Item.Tube.Thickness.Value,10:F5} {section.Item.Length.Value,9:F5}   0"
+                $"{section.Item.Tube.DimensionX.Value,7:F3} {section.Item.Tube.Thickness.Value,10:F5} {section.ExposedLength.Value,9:F5}   0"
             );
         }
 
@@ -168,7 +168,7 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
             string compressedConent = CompressSpaces( fileContents[line] ).Replace( "= ,", "=," );
             string tokenString = "freq =, {Frequency:IsNumeric} FOS =, {FactorOfSafety:IsNumeric} Load Spec =, {Value1}, Height =, {Height:IsNumeric}";
             // Height is stored in feet, unlike every other length in the file, which is in inches.
-            height = Length.FromFeet( double.Parse( tokenizer.Tokenize( tokenString, compressedConent ).First( "Height" ).ToString() ) );
+            height = Length.FromFeet( ParseDouble( tokenizer.Tokenize( tokenString, compressedConent ).First( "Height" ).ToString() ) );
         }
 
         Length mounPoint = Length.FromInches( 0 );
@@ -177,7 +177,7 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         {
             string compressedConent = CompressSpaces( fileContents[line] );
             string tokenString = "Mast Location =, {Location:IsNumeric} Mastplate, {Value1} {Value2} {Value3}";
-            mounPoint = Length.FromInches( double.Parse( tokenizer.Tokenize( tokenString, compressedConent ).First( "Location" ).ToString() ) );
+            mounPoint = Length.FromInches( ParseDouble( tokenizer.Tokenize( tokenString, compressedConent ).First( "Location" ).ToString() ) );
         }
 
         int numberOfSections = 0;

@@ -30,8 +30,8 @@ public abstract class TubeVisual3DBase : UIElement3D
     });
 
     /// <summary>
-    /// Registered under the name "Y". Only the rectangular shape reads Y; the square and round
-    /// shapes take their size from X alone.
+    /// Registered under the name "Y". Only the rectangular and elliptical shapes read Y; the
+    /// square and round shapes take their size from X alone.
     /// </summary>
     public static readonly DependencyProperty DimensionYProperty = DependencyPropertyEx.Register<double, TubeVisual3DBase>(nameof(Y), 0.2, (s, e) =>
     {

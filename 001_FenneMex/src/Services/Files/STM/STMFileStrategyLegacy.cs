@@ -444,7 +444,7 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
             accuLength += FileStrategyBase.ParseDouble(tmp[2]);
         }
 
-        boomMountPoint = BaseStrategy.TranslateToLengthInchLegacy(accuLength.ToString());
+        boomMountPoint = BaseStrategy.TranslateToLengthInchLegacy(accuLength.ToString(CultureInfo.InvariantCulture));
     }
 
     private void AddPhysicalSectionsLegacy(IPhysicalSections sections, List<string> readRawSections)

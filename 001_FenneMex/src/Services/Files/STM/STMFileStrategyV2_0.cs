@@ -126,7 +126,7 @@ internal sealed class STMFileStrategyV2_0(IMaterialTubeRepository repository, Fi
             writer.WriteLine("BridaVo RalsaLio Antenna File, Format Version 2.0");
             // Quantities are written with the invariant culture so the Parse calls in Load can
             // read them back on any locale.
-            writer.WriteLine($"AN=\"{antenna.Name}\";{pad}ML={antenna.MaxLengthOfTubingConstraint.ToString("F5", CultureInfo.InvariantCulture)};{pad}SS={antenna.StepSizeConstraint.ToString("F5", CultureInfo.InvariantCulture)};{pad}WLS={EncodeWindLoadSpecification(antenna.WindLoadSpecification):F1};{pad}H={antenna.Height.ToString("F5", CultureInfo.InvariantCulture)};{pad}WS={antenna.WindSpeed.ToString("F5", CultureInfo.InvariantCulture)};{pad}IT={antenna.IceThickness.ToString("F5", CultureInfo.InvariantCulture)};");
+            writer.WriteLine($"AN=\"{antenna.Name}\";{pad}ML={antenna.MaxLengthOfTubingConstraint.ToString("F5", CultureInfo.InvariantCulture)};{pad}SS={antenna.StepSizeConstraint.ToString("F5", CultureInfo.InvariantCulture)};{pad}WLS={EncodeWindLoadSpecification(antenna.WindLoadSpecification).ToString("F1", CultureInfo.InvariantCulture)};{pad}H={antenna.Height.ToString("F5", CultureInfo.InvariantCulture)};{pad}WS={antenna.WindSpeed.ToString("F5", CultureInfo.InvariantCulture)};{pad}IT={antenna.IceThickness.ToString("F5", CultureInfo.InvariantCulture)};");
             writer.WriteLine($"EC={antenna.Boom.Elements.Count};");
             var i = 0;
             foreach (var element in antenna.Boom.Elements)

@@ -12,6 +12,12 @@ namespace FenneMex.Services.Files.STM;
 internal sealed class STMFileStrategyV2_1(IMaterialTubeRepository repository, FileStrategyBase baseStrategy) : STMVersionStrategyBase(repository, baseStrategy), ISTMLoadStrategy, ISTMSaveStrategy
 #pragma warning restore CA1812 // Avoid uninstantiated internal classes
 {
+    /// <summary>
+    /// The material each MATERIALS line resolved to (the stored, selected or added one), so the
+    /// choice made when the material was missing reaches the sections that name it.
+    /// </summary>
+    private readonly Dictionary<string, Material> resolvedMaterials = [];
+
     #region Methods
 
     /// <summary>
@@ -46,8 +52,8 @@ internal sealed class STMFileStrategyV2_1(IMaterialTubeRepository repository, Fi
                 UnitsNet.Pressure materialModulusOfElasticity = UnitsNet.Pressure.Parse(DataService<Antenna>.GetValueFromMessage(matLine, "M"), CultureInfo.InvariantCulture);
                 Material readMaterial = new(materialName, unknownDensity, materialYieldStrength, materialModulusOfElasticity);
                 // Materials are registered before any section is read, so a section whose tube is
-                // not in the repository can still find its material by name further down.
-                Repository.AddMaterial(readMaterial, MissingMaterialAction.Skip);
+                // not in the repository can still find its material further down.
+                resolvedMaterials[materialName] = Repository.AddMaterial(readMaterial, MissingMaterialAction.Skip);
             }
         }
 
@@ -171,7 +177,7 @@ internal sealed class STMFileStrategyV2_1(IMaterialTubeRepository repository, Fi
         writer.WriteLine($"AN=\"{antenna.Name}\";{padding}" +
             $"ML={antenna.MaxLengthOfTubingConstraint.ToString("F5", CultureInfo.InvariantCulture)};{padding}" +
             $"SS={antenna.StepSizeConstraint.ToString("F5", CultureInfo.InvariantCulture)};{padding}" +
-            $"WLS={EncodeWindLoadSpecification(antenna.WindLoadSpecification).ToString("F1")};{padding}" +
+            $"WLS={EncodeWindLoadSpecification(antenna.WindLoadSpecification).ToString("F1", CultureInfo.InvariantCulture)};{padding}" +
             $"H={antenna.Height.ToString("F5", CultureInfo.InvariantCulture)};{padding}" +
             $"WS={antenna.WindSpeed.ToString("F5", CultureInfo.InvariantCulture)};{padding}" +
             $"IT={antenna.IceThickness.ToString("F5", CultureInfo.InvariantCulture)};");
@@ -314,8 +320,11 @@ internal sealed class STMFileStrategyV2_1(IMaterialTubeRepository repository, Fi
                 }
                 else
                 {
-                    // Check if the material of the tube is already in our list (if it's serialized in the file).
-                    Material? foundMaterial = Materials.FirstOrDefault(m => m.Name == tubeMaterialName);
+                    // Check if the material of the tube is already in our list (if it's serialized in the file),
+                    // taking the material chosen for it when it was missing.
+                    Material? foundMaterial = resolvedMaterials.GetValueOrDefault(tubeMaterialName) is { } resolved && resolved != Material.Empty
+                        ? resolved
+                        : Materials.FirstOrDefault(m => m.Name == tubeMaterialName);
                     if (foundMaterial is not null)
                     {
                         // Create a new tube with unknown name and use it to fill the section.
