@@ -1,0 +1,151 @@
+using FenneMex.Models;
+
+namespace FenneMex.Tests;
+
+public class BoomTests
+{
+    private static (double Start, double End, double Tube, int Level)[] Rows(IEnumerable<SectionNode> nodes) =>
+        nodes.Select(n => (n.Item.Interval.Start.Inches, n.Item.Interval.End.Inches, n.Item.Tube.DimensionX.Inches, n.Level)).ToArray();
+
+    [Fact]
+    public void InsertingASectionTelescopesTheBoom()
+    {
+        using var design = new CalculationDesign();
+        SectionNode head = design.Boom.PhysicalSections.Single();
+        design.Edit(head, 2, 0, 72);
+
+        design.Boom.WithInsertNewSection(head.Item);
+        // The copy becomes the root and the selected row hangs beneath it (attached as a child).
+        Assert.Same(head.Item, design.Boom.PhysicalSections.ElementAt(1).Item);
+        design.Edit(design.Boom.PhysicalSections.ElementAt(1), 1.75, 60, 132);
+
+        Assert.Equal([(0, 72, 2, 0), (60, 132, 1.75, 1)], Rows(design.Boom.PhysicalSections));
+        Assert.Equal(132, design.Boom.ExposedLength.Inches, 6);
+        // Mounted at 0, the director side is the whole boom: the outer tube to its end, then
+        // the inner one; the 12 in inside the outer tube adds no stiffness.
+        Assert.Equal([(0, 72, 2, 0), (72, 132, 1.75, 1)], Rows(design.Boom.MechanicalSectionsDirector));
+        Assert.Equal(HandWorked.Density * (HandWorked.Area(2, 0.125) + HandWorked.Area(1.75, 0.125)) * 72, design.Boom.Mass(Length.Zero).Pounds, 6);
+    }
+
+    [Fact]
+    public void DeletingTheHeadPromotesItsTubeAndPullsElementsIn()
+    {
+        using var design = CalculationDesign.Telescoped();
+        design.Edit(design.Element.PhysicalSections.Single(), 0.5, 0, 36);
+        design.Boom.WithElementLocation(design.Element, Length.FromInches(100));
+        SectionNode inner = design.Boom.PhysicalSections.ElementAt(1);
+
+        design.Boom.WithoutSection(design.Boom.PhysicalSections.First().Item);
+
+        // The inner tube, detached from the removed head, is the new root, moved back to 0.
+        SectionNode root = Assert.Single(design.Boom.PhysicalSections);
+        Assert.Same(inner, root);
+        Assert.True(root.IsRoot);
+        Assert.Equal([(0, 72, 1.75, 0)], Rows(design.Boom.PhysicalSections));
+        // An element past the new end moves in by its tube's half diameter.
+        Assert.Equal(72 - 0.25, design.Element.Location.Inches, 6);
+    }
+
+    [Fact]
+    public void ExpandingTheHeadPushesTheInnerTubeOut()
+    {
+        using var design = CalculationDesign.Telescoped();
+
+        design.Boom.WithExpandSection(design.Boom.PhysicalSections.First());
+
+        Assert.Equal([(0, 73, 2, 0), (61, 133, 1.75, 1)], Rows(design.Boom.PhysicalSections));
+        Assert.Equal(133, design.Boom.ExposedLength.Inches, 6);
+    }
+
+    [Fact]
+    public void ContractingTheInnerTubeShortensTheBoom()
+    {
+        using var design = CalculationDesign.Telescoped();
+
+        design.Boom.WithContractSection(design.Boom.PhysicalSections.ElementAt(1));
+
+        Assert.Equal([(0, 72, 2, 0), (60, 131, 1.75, 1)], Rows(design.Boom.PhysicalSections));
+        Assert.Equal(HandWorked.Density * (HandWorked.Area(2, 0.125) * 72 + HandWorked.Area(1.75, 0.125) * 71), design.Boom.Mass(Length.Zero).Pounds, 6);
+    }
+
+    [Fact]
+    public void ShiftingTheInnerTubeMovesItAlongTheOuterOne()
+    {
+        using var design = CalculationDesign.Telescoped();
+        SectionNode inner = design.Boom.PhysicalSections.ElementAt(1);
+
+        design.Boom.WithShiftSectionRight(inner).WithShiftSectionRight(inner);
+        Assert.Equal([(0, 72, 2, 0), (62, 134, 1.75, 1)], Rows(design.Boom.PhysicalSections));
+        Assert.Equal(134, design.Boom.ExposedLength.Inches, 6);
+
+        design.Boom.WithShiftSectionLeft(inner);
+        Assert.Equal([(0, 72, 2, 0), (61, 133, 1.75, 1)], Rows(design.Boom.PhysicalSections));
+    }
+
+    /// <summary>
+    /// Mounted at 66 in with both supports at 6 in, each side is a 60 in cantilever past its
+    /// support: the 2 in tube on the reflector side, the 1.75 in tube on the director side. The
+    /// stress tables show nothing before the supports.
+    /// </summary>
+    [Fact]
+    public void StressTablesStartAtTheSupports()
+    {
+        using var design = CalculationDesign.Telescoped();
+        design.Boom.WithMountPoint(Length.FromInches(66)).WithReflectorSupport(Length.FromInches(6)).WithDirectorSupport(Length.FromInches(6));
+        CalculationPrerequisites site = design.Antenna.CalculationPrerequisites;
+
+        (double Start, double End, double Stress, bool Exceeded)[] Table(IEnumerable<SectionNode> sections, Length support) =>
+            sections.Select(s => (s.NodeStart(support).Inches, s.NodeEnd(support).Inches,
+                Math.Round(s.StressCombined(site, support).PoundsForcePerSquareInch, 2), s.StressExceeded(site, support))).ToArray();
+
+        double reflector = HandWorked.Stress(HandWorked.Weight(2, 0.125, 60) * 30, HandWorked.Wind(40, 2, 60) * 30, 2, 0.125);
+        double director = HandWorked.Stress(HandWorked.Weight(1.75, 0.125, 60) * 30, HandWorked.Wind(40, 1.75, 60) * 30, 1.75, 0.125);
+        Assert.Equal([(0, 6, 0, false), (6, 66, Math.Round(reflector, 2), false)], Table(design.Boom.MechanicalSectionsReflector, design.Boom.ReflectorSupport));
+        Assert.Equal([(0, 6, 0, false), (6, 66, Math.Round(director, 2), false)], Table(design.Boom.MechanicalSectionsDirector, design.Boom.DirectorSupport));
+        Assert.Equal(director, design.Boom.Sections.StressCombined.PoundsForcePerSquareInch, 2);
+    }
+
+    /// <summary>
+    /// The Yagi's boom is two 60 in cantilevers from the mount, the element's weight 30 in out on
+    /// the reflector side.
+    /// </summary>
+    [Fact]
+    public void BoomResultsFollowFromTheCantilevers()
+    {
+        using var design = CalculationDesign.Yagi();
+        BoomSections results = design.Boom.Sections;
+
+        double side = HandWorked.Weight(2, 0.125, 60);
+        double wind = HandWorked.Wind(40, 2, 60);
+        double element = HandWorked.Weight(0.5, 0.058, 72);
+        double stiffness = 1e7 * HandWorked.Inertia(2, 0.125);
+        Assert.Equal(HandWorked.Stress((side + element) * 30, wind * 30, 2, 0.125), results.StressCombined.PoundsForcePerSquareInch, 2);
+        // Uniform load w·L⁴/8EI, and the element P·a²(3L − a)/6EI.
+        Assert.Equal(side * Math.Pow(60, 3) / (8 * stiffness) + element * 900 * (180 - 30) / (6 * stiffness), results.Sag.Inches, 8);
+        Assert.Equal(wind * Math.Pow(60, 3) / (8 * stiffness), results.Displacement.Inches, 8);
+        // The sides cancel but for the element, whose moment about the mount is its weight × 30 in.
+        Assert.Equal(element, design.Boom.ResultantForce.PoundsForce, 8);
+        Assert.Equal(element * 30 / 12, design.Boom.ResultantMoment.PoundForceFeet, 8);
+        Assert.Equal((2 * side * 60 + element * 30) / (2 * side + element), design.Boom.CenterOfGravity.Inches, 6);
+
+        double yieldMoment = HandWorked.YieldStrength * HandWorked.Inertia(2, 0.125);
+        double weightMoment = (side + element) * 30;
+        double vMax = Math.Sqrt(Math.Sqrt(yieldMoment * yieldMoment - weightMoment * weightMoment) / (HandWorked.Wind(1, 2, 60) * 30));
+        Assert.InRange(results.VMax.MilesPerHour, vMax * 0.99, vMax);
+    }
+
+    [Fact]
+    public void MountingAtTheCentreOfGravityBalancesTheWeights()
+    {
+        using var design = CalculationDesign.Telescoped();
+        design.Edit(design.Element.PhysicalSections.Single(), 0.5, 0, 36);
+        design.Boom.WithElementLocation(design.Element, Length.FromInches(126));
+
+        design.Boom.WithMountPoint(design.Boom.CenterOfGravity);
+
+        // The outer tube's weight at 36 in, the inner one's at 96 in, the element's at 126 in.
+        double outer = HandWorked.Weight(2, 0.125, 72), inner = HandWorked.Weight(1.75, 0.125, 72), element = HandWorked.Weight(0.5, 0.058, 72);
+        double centre = (outer * 36 + inner * 96 + element * 126) / (outer + inner + element);
+        Assert.Equal(centre, design.Boom.MountPoint.Inches, 5);
+    }
+}
