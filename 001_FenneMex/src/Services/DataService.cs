@@ -263,9 +263,8 @@ namespace FenneMex.Services
                 strategy.MissingMaterial += (sender, args) => MissingMaterial?.Invoke(this, args);
                 strategy.MissingTube += (sender, args) => MissingTube?.Invoke(this, args);
                 strategy.ConflictingMaterial += (sender, args) => ConflictingMaterial?.Invoke(this, args);
-                // The setter below disposes the old antenna as well, so it is disposed twice. The
-                // antenna's Dispose must tolerate a second call.
-                Antenna?.Dispose();
+                // The setter below disposes the old antenna once the new one has loaded, so a
+                // file that fails to load leaves the design in use intact.
                 Antenna = ((ILoadStrategy)strategy).Load(filePath);
             }
 
@@ -742,7 +741,6 @@ namespace FenneMex.Services
 
                 progress?.Report("Processing file...");
 
-                Antenna?.Dispose();
                 loadedAntenna = ((ILoadStrategy)strategy).Load(filePath);
 
             }, cancellationToken);

@@ -218,8 +218,11 @@ internal sealed class STMFileStrategyV2_0(IMaterialTubeRepository repository, Fi
             else
             {
                 // With MissingMaterialAction.Skip the repository can return Material.Empty, and
-                // then the section keeps its interval but gets no tube.
-                var material = Repository.AddMaterial(new Material().WithName(tubeMaterialName).WithYieldStrength(tubeYieldStrength), MissingMaterialAction.Skip);
+                // then the section keeps its interval but gets no tube. A 2.0 file holds no density
+                // or modulus, so a stored material of that name lends its own: only another yield
+                // strength is a conflict.
+                var stored = Materials.FirstOrDefault(m => m.Name.Equals(tubeMaterialName, StringComparison.OrdinalIgnoreCase)) ?? new Material();
+                var material = Repository.AddMaterial(new Material().WithName(tubeMaterialName).WithYieldStrength(tubeYieldStrength).WithDensity(stored.Density).WithModulusOfElasticity(stored.ModulusOfElasticity), MissingMaterialAction.Skip);
                 if (material != Material.Empty)
                 {
                     // A tube the repository refuses comes back as Tube.Empty; the section is still
