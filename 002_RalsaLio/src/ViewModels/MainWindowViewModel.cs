@@ -20,6 +20,7 @@ using Velopack;
 using RalsaLio.Messages;
 using RalsaLio.Properties;
 using RalsaLio.Views;
+using Settings = RalsaLio.Properties.Settings;
 using FenneMex.Models;
 using FenneMex.Services;
 using FenneMex.Services.Files;

@@ -52,7 +52,7 @@ namespace RalsaLio.ViewModels
                 }
             }
         }
-        public bool DisplayDimensionY => Shape.IsSymmetrical();
+        public bool DisplayDimensionY => !Shape.IsSymmetrical();
         public string DimensionXDisplayName => Shape == Shape.Round ? "Diameter" : "Width";
         public string DimensionYDisplayName => "Height";
 
