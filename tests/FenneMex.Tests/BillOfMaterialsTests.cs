@@ -181,12 +181,17 @@ public class BillOfMaterialsTests : IDisposable
         using DataService<Antenna> service = LoadCatalogue();
         Antenna antenna = BuildDesign(service);
         antenna.Boom.PhysicalSections.Single().Item.WithEnd(Length.FromInches(100));
+        // The first element's outer halves become 80 in; the other 0.625 in cuts still pack into 72 in stock.
+        antenna.Boom.Elements[0].PhysicalSections.Last().Item.WithEnd(Length.FromInches(110));
         var bom = new BillOfMaterials(antenna, service.IsLicensed);
 
         var (_, lines) = SavePdf(bom);
 
         Assert.Contains("BT-2000 48.00 / 8 ft 1 0.00*", lines);
-        Assert.Contains("Grand Total: 99.00**", lines);
+        // 0.625 in: 80 and 80 on rows of their own; 25,25,20 | 20 -> 2 x $15.
+        Assert.Contains("ET-0625 15.00 / 6 ft 2 0.00*", lines);
+        Assert.Contains("ET-0625 15.00 / 6 ft 2 30.00", lines);
+        Assert.Contains("Grand Total: 84.00**", lines);
         Assert.Contains("1x 100 in*", lines);
         Assert.Contains(lines, l => l.StartsWith("* "));
         Assert.Contains(lines, l => l.StartsWith("** "));

@@ -132,8 +132,8 @@ public class CalculationTests
         // Projected areas: the diameter grown by ice on both faces, times the length.
         Assert.Equal((2 + 2 * ice) * 120 + (0.5 + 2 * ice) * 72, antenna.HorizontalProjectedArea(antenna.IceThickness).SquareInches, 6);
         Assert.Equal((2 + 2 * ice) * 120 / 144, antenna.WindSurfaceArea(antenna.IceThickness).SquareFeet, 6);
-        // The boom's halves balance about the mount, so the element's wind is the antenna's.
-        Assert.Equal(HandWorked.Wind(40, 0.5 + 2 * ice, 72), antenna.WindLoad().PoundsForce, 6);
+        // The boom's wind on both sides of the mount outweighs the element's, so it is the antenna's.
+        Assert.Equal(HandWorked.Wind(40, 2 + 2 * ice, 120), antenna.WindLoad().PoundsForce, 6);
         Assert.Equal(120, antenna.ExposedLength.Inches, 6);
         Assert.Equal(60, antenna.Radius.Inches, 6);
     }

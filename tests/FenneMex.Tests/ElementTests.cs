@@ -73,6 +73,9 @@ public class ElementTests
         Assert.Equal((2.0, 36.0), (table[1].Item1, table[1].Item2));
         Assert.Equal(RootStress(34), table[1].Item3, 2);
         Assert.Equal(RootStress(34), element.Stress.PoundsForcePerSquareInch, 2);
+        // Each half's weight and wind act at 17 in from the support; both halves, in lbf·ft.
+        double moment = 2 * Math.Sqrt(Math.Pow(HandWorked.Weight(0.5, 0.058, 34) * 17, 2) + Math.Pow(HandWorked.Wind(40, 0.5, 34) * 17, 2)) / 12;
+        Assert.Equal(moment, element.ResultantMoment.PoundForceFeet, 8);
     }
 
     /// <summary>

@@ -6,9 +6,9 @@ namespace FenneMex.Tests;
 public class WindLoadTests
 {
     /// <summary>
-    /// The wind load of one section, the element's 0.5 in × 36 in half (times two halves), at
-    /// 40 mph and 40 ft: 0.00256·V² psf × area × Cd 1.2 × the standard's factor. The boom's
-    /// halves balance about the mount, so the antenna's wind load is the element's. VMax is the
+    /// The wind load of one section, the boom's 2 in × 120 in tube on both sides of the mount, at
+    /// 40 mph and 40 ft: 0.00256·V² psf × area × Cd 1.2 × the standard's factor. It outweighs
+    /// the element's two 0.5 in × 36 in halves, so it is the antenna's wind load. VMax is the
     /// speed at which the element's root, a 36 in cantilever, reaches the 35000 psi yield: the
     /// wind's share of the moment σ·I/c beside the half's own weight × 18 in.
     /// </summary>
@@ -24,7 +24,7 @@ public class WindLoadTests
         using var design = CalculationDesign.Yagi();
         Antenna antenna = design.Antenna.WithHeight(Length.FromFeet(40)).WithWindLoadSpecification(standard);
 
-        double windLoad = 2 * HandWorked.Wind(40, 0.5, 36) * factor;
+        double windLoad = HandWorked.Wind(40, 2, 120) * factor;
         Assert.Equal(windLoad, antenna.WindLoad().PoundsForce, windLoad * 0.005);
 
         double ownWeightMoment = HandWorked.Weight(0.5, 0.058, 36) * 18;
@@ -50,7 +50,7 @@ public class WindLoadTests
         using var design = CalculationDesign.Yagi();
         Antenna antenna = design.Antenna.WithWindLoadSpecification(standard).WithHeight(Length.FromFeet(feet));
 
-        double windLoad = 2 * HandWorked.Wind(40, 0.5, 36) * factor;
+        double windLoad = HandWorked.Wind(40, 2, 120) * factor;
         Assert.Equal(windLoad, antenna.WindLoad().PoundsForce, windLoad * 0.005);
     }
 }

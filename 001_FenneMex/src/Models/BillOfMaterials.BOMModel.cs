@@ -115,9 +115,9 @@ public partial class BillOfMaterials
             var results = new List<LineItem>();
 
             // Merges items of one description into a single row; quantities add, while cuts and
-            // unit cost come from the first item only.
+            // unit cost come from the first item only. A cut longer than its stock keeps its own row.
             var lineItemsGroupedByDescription = from x in lineItems
-                group x by x.Description into g
+                group x by (x.Description, x.ExceedsAvailableUnitLength) into g
                 select new LineItem(g.First().PartNumber,
                     g.First().PartName,
                     g.First().Description,

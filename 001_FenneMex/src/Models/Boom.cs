@@ -161,7 +161,7 @@ public sealed class Boom : YMBase, IDisposable
 
     #endregion Private Properties
 
-    public Force HorizontalForce => Sections.ResultantHorizontalForce;
+    public Force HorizontalForce => Sections.TotalHorizontalForce;
 
     public Length MaxElementRadius =>
         Elements.Count != 0

@@ -22,11 +22,11 @@ namespace FenneMex.Models
         /// </summary>
         private Force SumVerticalPointLoadForce => (Force.FromPoundsForce(MechanicalSections.Sum(s => s.Item.PointLoads.ToList().Sum(t => t.Weight.PoundsForce)))) * 2;
         /// <summary>
-        /// Only the first mechanical section's moment is used. It fails with an exception when
-        /// there are no mechanical sections.
+        /// Taken at the first mechanical section outside the support, the root of the loaded
+        /// cantilever. It fails with an exception when there are no mechanical sections.
         /// </summary>
-        private Torque SumVerticalMoment => (MechanicalSections.First().BendingMomentVertical(CalculationPrerequisites, Support)) * 2;
-        private Torque SumHorizontalMoment => (MechanicalSections.First().BendingMomentHorizontal(CalculationPrerequisites, Support)) * 2;
+        private Torque SumVerticalMoment => (MechanicalSections.FirstOrDefault(s => s.NodeInterval(Support).CompareToPoint(Support) < 1, MechanicalSections.First()).BendingMomentVertical(CalculationPrerequisites, Support)) * 2;
+        private Torque SumHorizontalMoment => (MechanicalSections.FirstOrDefault(s => s.NodeInterval(Support).CompareToPoint(Support) < 1, MechanicalSections.First()).BendingMomentHorizontal(CalculationPrerequisites, Support)) * 2;
 
         public static bool operator ==(ElementSections left, ElementSections right)
         {
