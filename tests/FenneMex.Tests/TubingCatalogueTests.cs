@@ -88,6 +88,7 @@ public class TubingCatalogueTests : IDisposable
         string file = Write("legacy.ymt", """
             [6061-T6][English][D=0.0975;S=35000]
             SHAPE=Round;OD=1.0;T=0.058;UL=6;PPF=3.50;NOTES=six foot
+            SHAPE=Round;OD=1.0;T=0.058;UL=12;PPF=6.50
             SHAPE=Rectangle;X=2.0;Y=1.0;T=0.125;UL=12;PPF=20
 
             [AlMgSi][Metric][D=2700;S=240]
@@ -112,9 +113,9 @@ public class TubingCatalogueTests : IDisposable
         Assert.Equal(3, service.Tubes.Count);
         Tube round = service.Tubes[0];
         Assert.Equal((Shape.Round, 1.0, 1.0, 0.058), (round.Shape, round.DimensionX.Inches, round.DimensionY.Inches, round.Thickness.Inches));
-        Part roundPart = Assert.Single(round.GetAllParts());
-        Assert.Equal(3.50M, roundPart.CostPerUnit.Cost);
-        Assert.Equal(6, roundPart.CostPerUnit.UnitLength.Feet, 6);
+        // Two stock lines of one tube give two parts, each with its own note.
+        Assert.Equal([(3.50M, 6.0, "six foot"), (6.50M, 12.0, "")],
+            round.GetAllParts().Select(p => (p.CostPerUnit.Cost, Math.Round(p.CostPerUnit.UnitLength.Feet, 6), p.Notes)));
         Tube rectangle = service.Tubes[1];
         Assert.Equal((Shape.Rectangle, 2.0, 1.0, 0.125), (rectangle.Shape, rectangle.DimensionX.Inches, rectangle.DimensionY.Inches, rectangle.Thickness.Inches));
         Assert.Equal(20M, Assert.Single(rectangle.GetAllParts()).CostPerUnit.Cost);
@@ -266,6 +267,10 @@ public class TubingCatalogueTests : IDisposable
         Assert.Equal(["A-1000-058"], tube.GetAllParts().Select(p => p.Sku));
         // Only the 6 ft stock is left: 96 in × $21.50 / 72 in.
         Assert.Equal(28.67M, Math.Round(tube.Cost(Length.FromFeet(8)), 2));
+
+        // A part with a stored SKU updates that part in place.
+        service.AddPart(tube, new Part("A-1000-058", "", new UnitCost(24.00M, Length.FromFeet(6)), "six foot"));
+        Assert.Equal(24.00M, Assert.Single(tube.GetAllParts()).CostPerUnit.Cost);
     }
 
     [Fact]

@@ -189,9 +189,9 @@ namespace FenneMex.Models {
         public Tube WithPart(Part newValue) {
             IEnumerable<bool> hasNonEmptySku = parts.Select(x => x.Sku == newValue.Sku && x.Sku != string.Empty);
             IEnumerable<Part> selectSku = parts.Where(x => x.Sku == newValue.Sku);
-            // A part with an existing Sku is updated in place with the new cost, notes and link.
-            // Otherwise the new part is added unless an equal one is already in the list.
-            if (selectSku.Any() && !selectSku.First().Equals(Part.Empty)) {
+            // A part with an existing non-empty Sku is updated in place with the new cost, notes and
+            // link. Otherwise the new part is added unless an equal one is already in the list.
+            if (hasNonEmptySku.Contains(true) && !selectSku.First().Equals(Part.Empty)) {
                 IEnumerable<Part> part = parts.Where(part => part.Sku == newValue.Sku);
                 if (!part.First().CostPerUnit.Equals(newValue.CostPerUnit)) {
                     _ = part.First().WithCostPerUnit(newValue.CostPerUnit);

@@ -947,7 +947,7 @@ namespace FenneMex.Services
                     Length currentRadialThickness = Length.FromInches(0);
                     Length currentLength = Length.FromFeet(0);
                     decimal currentCostPerFoot = .1M;
-                    string notes = string.Empty;
+                    string notes = notesString;
 
                     // A missing SHAPE defaults to Round. An unknown name throws rather than
                     // guessing a shape.
@@ -1033,8 +1033,7 @@ namespace FenneMex.Services
                     {
                         currentCostPerFoot = decimal.Parse(priceString, CultureInfo.InvariantCulture);
                     }
-                    // Legacy parts have no SKU or URL. The notes read from NOTES are not used
-                    // here, so the part always gets an empty string.
+                    // Legacy parts have no SKU or URL; their notes are read from NOTES.
                     Part part = new(new UnitCost(currentCostPerFoot, currentLength), notes);
 
                     Tube currentTube = TubeFactory.Create(currentShape, material!, currentXExtent, currentYExtent, currentRadialThickness);

@@ -5,6 +5,8 @@ using Serilog;
 using Swordfish.NET.Collections;
 using System;
 using System.Linq;
+using System.Net.Http;
+using System.Runtime.ExceptionServices;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.IO;
@@ -224,7 +226,16 @@ namespace RalsaLio.ViewModels
                 // finished.
                 Messenger.Send(new LoadingStateMessage(true, Properties.Resources.UpdateTubingFromRALDEVAN ?? string.Empty, -1));
                 Task raldevanUpdateTask = AntennaDataService.LoadRALDEVANMaterialsAndTubing();
-                await raldevanUpdateTask.ConfigureAwait(true);
+                try
+                {
+                    await raldevanUpdateTask.ConfigureAwait(true);
+                }
+                catch (AggregateException aggregateException)
+                {
+                    // The import blocks on its requests and runs Parallel.ForEach, so its failures
+                    // arrive wrapped; the first one is rethrown for the handlers below.
+                    ExceptionDispatchInfo.Throw(aggregateException.Flatten().InnerExceptions[0]);
+                }
                 if (raldevanUpdateTask.IsCompleted == true)
                 {
                     Messenger.Send(new LoadingStateMessage(true, Properties.Resources.TubesHaveBeenUpdated ?? string.Empty, 100));
@@ -248,7 +259,7 @@ namespace RalsaLio.ViewModels
                 Messenger.Send(new NotificationMessage($"{Properties.Resources.DirectoryNotFoundException}: {directoryNotFoundException.Message}"));
                 throw;
             }
-            catch (IOException networkException)
+            catch (Exception networkException) when (networkException is IOException or HttpRequestException)
             {
                 Messenger.Send(new NotificationMessage($"A NetworkException occurred: {networkException.Message}"));
                 throw;
