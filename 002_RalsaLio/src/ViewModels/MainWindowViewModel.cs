@@ -717,10 +717,10 @@ namespace RalsaLio.ViewModels
                 // changes, and callers treat it like Yes or No.
                 if (result == true)
                 {
-                    // If the app is unlicensed, OnSaveFile returns without saving, yet Yes is
-                    // still returned, so the caller goes ahead and the changes are lost.
+                    // If the app is unlicensed, OnSaveFile returns without saving, and a cancelled
+                    // Save As saves nothing; the changes are then kept and this counts as Cancel.
                     OnSaveFile();
-                    return DialogResult.Yes;
+                    return HasChangedData ? DialogResult.Cancel : DialogResult.Yes;
                 }
                 if (result == false)
                     return DialogResult.No;
@@ -933,8 +933,8 @@ namespace RalsaLio.ViewModels
         private void OnClosing(object sender, System.ComponentModel.CancelEventArgs cancelEventArgs)
         {
             // Any choice other than Cancel, including "No", lets the window close. When the user
-            // chooses Yes, OnSaveFile runs first. If that opens Save As and the user cancels it,
-            // the window still closes.
+            // chooses Yes, OnSaveFile runs first. If nothing is saved (unlicensed, or Save As
+            // cancelled), the window stays open.
             if (AskToSave() == DialogResult.Cancel)
             {
                 cancelEventArgs.Cancel = true;
