@@ -4,27 +4,10 @@ using FenneMex.Services.Files;
 
 namespace FenneMex.Tests;
 
-/// <summary>
-/// The prompts raised while a design loads, answered as the app's dialogs answer them: the
-/// choice decides what the design gets and what the catalogue keeps.
-/// </summary>
-public class AntennaFilePromptTests : IDisposable
+// The prompts raised while a design loads, answered as the app's dialogs answer them: the
+// choice decides what the design gets and what the catalogue keeps.
+public partial class AntennaFileTests
 {
-    private readonly string folder = Directory.CreateTempSubdirectory("prompts").FullName;
-
-    public void Dispose() => Directory.Delete(folder, true);
-
-    private static string Data(string name) => Path.Combine(AppContext.BaseDirectory, "Data", name);
-
-    private DataService<Antenna> NewService()
-    {
-        string catalogue = Path.Combine(folder, "tubing.ymt");
-        File.Copy(Data("files-tubing.ymt"), catalogue, true);
-        var service = new DataService<Antenna> { DefaultTubingFile = catalogue };
-        service.LoadMaterialsAndTubing(catalogue);
-        return service;
-    }
-
     /// <summary>What the Add Tube dialog hands back: the file's tube on the catalogue's material.</summary>
     private static void AddNewTube(DataService<Antenna> service, MissingTubeEventArgs e)
     {

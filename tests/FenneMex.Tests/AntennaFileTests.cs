@@ -10,7 +10,7 @@ namespace FenneMex.Tests;
 /// The File menu's jobs through DataService as the app joins them: the tubing file first, then
 /// open, import and new; saving stops at the licence check, since the tests run unlicensed.
 /// </summary>
-public class AntennaFileTests : IDisposable
+public partial class AntennaFileTests : IDisposable
 {
     private readonly string folder = Directory.CreateTempSubdirectory("designs").FullName;
 

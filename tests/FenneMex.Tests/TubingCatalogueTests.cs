@@ -20,18 +20,7 @@ public class TubingCatalogueTests : IDisposable
     [Fact]
     public void LoadsFormat20CatalogueAndSetsTheBoomsDefaultTube()
     {
-        string file = Write("tubing.ymt", """
-            BridaVo RalsaLio Tubing File, Format Version 2.0
-
-            [6061-T6][D=0.09750 lb/in³;    YS=35000 psi;    M=10000000 psi;]
-            X=1.00000 in;    Y=1.00000 in;    T=0.05800 in;    SHAPE=Round;
-                Part=[SKU=A-1000-058;    PPL=21.50;    UL=72.00000 in;    DETAILURL=;    NOTES=six foot;]
-            X=1.12500 in;    Y=1.12500 in;    T=0.05800 in;    SHAPE=Round;
-
-            [6063-T832][D=0.09750 lb/in³;    YS=35000 psi;    M=10000000 psi;]
-            X=2.00000 in;    Y=2.00000 in;    T=0.12500 in;    SHAPE=Square;
-
-            """);
+        string file = Write("tubing.ymt", Catalogue);
         using var service = new DataService<Antenna> { DefaultTubingFile = file };
 
         service.LoadMaterialsAndTubing(file);
