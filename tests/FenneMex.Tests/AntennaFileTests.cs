@@ -236,6 +236,37 @@ public partial class AntennaFileTests : IDisposable
     }
 
     [Fact]
+    public void ExportedYagiOptimizerFileImportsBack()
+    {
+        using var service = NewService();
+        Antenna antenna = service.Load(Data("design-v21.stm"));
+        string path = Path.Combine(folder, "exported.yag");
+
+        // As DataService.Save does once licensed.
+        new Services.Files.YOFileStrategy(service).Save(path, antenna);
+        Antenna imported = service.Load(path);
+
+        Assert.Equal([4.0, 30, 60], imported.Boom.Elements.Select(e => e.Location.Inches));
+        Assert.Equal([(0.625, 0, 24, "6061-T6"), (0.5, 24, 42, "6061-T6")], Sections(imported.Boom.Elements[0].PhysicalSections));
+        Assert.Equal([(0.625, 0, 24, "6061-T6"), (0.5, 24, 40, "6061-T6")], Sections(imported.Boom.Elements[1].PhysicalSections));
+        Assert.Equal([(0.75, 0, 12, "6061-T6"), (0.625, 12, 34, "6061-T6"), (0.5, 34, 38, "6061-T6")], Sections(imported.Boom.Elements[2].PhysicalSections));
+    }
+
+    [Fact]
+    public void ExportedNecFileEndsItsGeometryOnceAfterTheLastWire()
+    {
+        using var service = NewService();
+        Antenna antenna = service.Load(Data("design-v21.stm"));
+        string path = Path.Combine(folder, "exported.nec");
+
+        new Services.Files.NEC2FileStrategy(service).Save(path, antenna);
+
+        string[] cards = [.. File.ReadAllLines(path).Select(line => line.Split(' ')[0])];
+        Assert.Equal(1, cards.Count(card => card == "GE"));
+        Assert.Equal(["GW", "GE", "EN"], cards[^3..]);
+    }
+
+    [Fact]
     public void SaveWritesNothingUnlicensed()
     {
         using var service = NewService();

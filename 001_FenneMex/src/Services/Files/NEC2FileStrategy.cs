@@ -17,9 +17,11 @@ internal sealed class NEC2FileStrategy : FileStrategyBase, ISaveStrategy
         _ = MeasurementSystem.Equals(Enumerations.MeasurementSystem.English);
 
         using TextWriter writer = new StreamWriter(filePath);
-        // Order matters: comment line, then wire blocks, then the end card last.
+        // Order matters: comment line, then wire blocks, then one geometry-end card after the last
+        // element's wires (NEC-2 ends the geometry at the first GE), then the end card last.
         InsertName(antenna, writer);
         InsertElements(antenna, writer);
+        writer.WriteLine("GE 0");
         writer.WriteLine("EN");
         writer.Flush();
         writer.Close();
@@ -98,9 +100,6 @@ internal sealed class NEC2FileStrategy : FileStrategyBase, ISaveStrategy
                     $"    {Output(node.Item.Tube.Cx)}");
             }
         }
-        // Each element closes its wire block with a geometry-end card, so an antenna with several
-        // elements writes several of them before the final end line.
-        result.AppendLine("GE 0");
         return result.ToString();
     }
 

@@ -28,9 +28,14 @@ internal sealed class YOFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
 
         writer.WriteLine($"{antenna.Boom.Elements.Count}  elements, {v}");
 
+        // One line of the tube sizes the elements use, widest first as they telescope from the
+        // boom centre outwards; the loader reads one column per size.
+        double[] tubingSizes = [.. antenna.Boom.Elements.SelectMany(x => x.MechanicalSections).Select(x => x.Item.Tube.DimensionX.Value).Distinct().OrderDescending()];
+        writer.WriteLine($"         {string.Join("   ", tubingSizes.Select(x => x.ToString("F4", CultureInfo.InvariantCulture)))}");
+
         foreach (Element element in antenna.Boom.Elements)
         {
-            writer.Write(OutputElement(element));
+            writer.Write(OutputElement(element, tubingSizes));
         }
         OutputNotes(antenna, writer);
 
@@ -45,14 +50,13 @@ internal sealed class YOFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         writer.WriteLine($"{string.Join(" ", resonantFrequencies)} MHz");
     }
 
-    private string OutputElement(Element element)
+    private string OutputElement(Element element, double[] tubingSizes)
     {
         StringBuilder result = new();
 
-        // Tube widths go on one indented line, followed by the location and the section end
-        // positions on the next.
-        result.AppendLine($"         {string.Join("   ", element.MechanicalSections.Select(x => x.Item.Tube.DimensionX.Value.ToString("F4", CultureInfo.InvariantCulture)).ToArray())}");
-        result.AppendLine($"{element.Location.Value.ToString("F3", CultureInfo.InvariantCulture)}   {string.Join("   ", element.Sections.MechanicalSections.Select(x => x.Item.Interval.End.Value.ToString("F3", CultureInfo.InvariantCulture)).ToArray())}");
+        // The location, then per tube size the length of that size in the element (0 where it
+        // has none), which the loader lays end to end from the boom centre.
+        result.AppendLine($"{element.Location.Value.ToString("F3", CultureInfo.InvariantCulture)}   {string.Join("   ", tubingSizes.Select(size => element.Sections.MechanicalSections.Where(x => x.Item.Tube.DimensionX.Value == size).Sum(x => x.Length.Value).ToString("F3", CultureInfo.InvariantCulture)).ToArray())}");
         return result.ToString();
     }
 
