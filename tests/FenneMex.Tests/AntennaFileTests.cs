@@ -218,6 +218,23 @@ public partial class AntennaFileTests : IDisposable
     }
 
     [Fact]
+    public void DesignOutlivesAServiceLeftToTheCollector()
+    {
+        Antenna antenna = OpenInAServiceLeftUndisposed();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+
+        // The collected service's finalizer leaves the design alone: moving the director still
+        // works the boom out again.
+        double before = antenna.Boom.StressCombined.PoundsForcePerSquareInch;
+        antenna.Boom.WithElementLocation(antenna.Boom.Elements[2], Length.FromInches(80));
+        Assert.NotEqual(before, antenna.Boom.StressCombined.PoundsForcePerSquareInch);
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private Antenna OpenInAServiceLeftUndisposed() => NewService().Load(Data("design-v20.stm"));
+
+    [Fact]
     public async Task NewGivesAnEmptyDesignOnTheCataloguesFirstTube()
     {
         using var service = NewService();

@@ -103,7 +103,7 @@ namespace FenneMex.Services
             Antenna = new Antenna();
         }
 
-        ~DataService() => Dispose();
+        ~DataService() => Dispose(false);
 
         #endregion Constructor and Destructor
 
