@@ -78,6 +78,29 @@ public class OnlineCatalogueTests : IDisposable
     }
 
     [Fact]
+    public async Task ItemOfAnAlloyWithoutKnownValuesAddsNothing()
+    {
+        Serve(Write("""
+            <catalogue>
+              <item sku="RALDEVAN-7075-1000-058-6">
+                <price>$30.00</price>
+                <link>https://www.bridavo.com/cart/add/RALDEVAN-7075-1000-058-6?qty=1</link>
+                <Tubing_Outside_Diameter>1.000</Tubing_Outside_Diameter>
+                <Tubing_Length_in.>72</Tubing_Length_in.>
+                <Tubing_Wall_Thickness_in.>0.058</Tubing_Wall_Thickness_in.>
+                <Aluminum_Tubing_Alloy>7075-T6</Aluminum_Tubing_Alloy>
+              </item>
+            </catalogue>
+            """));
+        using var service = new DataService<Antenna>();
+
+        await service.LoadRALDEVANMaterialsAndTubing();
+
+        Assert.Empty(service.Materials);
+        Assert.Empty(service.Tubes);
+    }
+
+    [Fact]
     public async Task BadItemStopsTheImportNamingItsSku()
     {
         Serve(Write("""

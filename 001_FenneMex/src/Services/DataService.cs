@@ -1224,6 +1224,11 @@ namespace FenneMex.Services
                 // the stored instance. Tube equality and file grouping then use the same object.
                 AddMaterial(newItem.Material, MissingMaterialAction.AddNewMaterial);
                 Material? material = Materials.FirstOrDefault(m => m.Name.Equals(newItem.Material.Name, StringComparison.OrdinalIgnoreCase));
+                // An alloy without known values is kept out of the catalog, and its tube with it.
+                if (material == null)
+                {
+                    return;
+                }
                 newItem.WithMaterial(material!);
 
                 IEnumerable<Tube> matches = Tubes.Where(tube => tube.Equals(newItem));
