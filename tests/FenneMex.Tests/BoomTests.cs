@@ -46,6 +46,26 @@ public class BoomTests
         Assert.Equal(72 - 0.25, design.Element.Location.Inches, 6);
     }
 
+    /// <summary>
+    /// The new 72 in end lies within the span [71.65, 72.15) of the 0.5 in element at 71.9 in, so
+    /// the empty element pulled in from 120 in, having no tube width to step by, steps past that
+    /// span.
+    /// </summary>
+    [Fact]
+    public void AnEmptyElementPulledInStepsPastAnotherElement()
+    {
+        using var design = CalculationDesign.Telescoped();
+        design.Edit(design.Element.PhysicalSections.Single(), 0.5, 0, 36);
+        design.Boom.WithElementLocation(design.Element, Length.FromInches(71.9));
+        var empty = new Element(design.Antenna.CalculationPrerequisites);
+        design.Boom.WithElement(empty).WithElementLocation(empty, Length.FromInches(120));
+
+        design.Boom.WithoutSection(design.Boom.PhysicalSections.First().Item);
+
+        Assert.Equal(71.9, design.Element.Location.Inches, 6);
+        Assert.Equal(71.5, empty.Location.Inches, 6);
+    }
+
     [Fact]
     public void ExpandingTheHeadPushesTheInnerTubeOut()
     {

@@ -508,7 +508,8 @@ public sealed class Boom : YMBase, IDisposable
     /// <summary>
     /// Steps the proposed location toward the origin until it falls outside every other placed
     /// element's span. Each clash recurses with the location reduced by the current element's
-    /// first-section DimensionX, and elements at zero are ignored.
+    /// first-section DimensionX, or by the span's length when that DimensionX is zero, and
+    /// elements at zero are ignored.
     /// </summary>
     private Length NextAvailableLocation(Length proposedLocation, Element currentElement)
     {
@@ -526,7 +527,7 @@ public sealed class Boom : YMBase, IDisposable
                     Interval elementInterval = new(element.Location - element.Sections.PhysicalSections.FirstOrDefault().Item.Tube.Cx, element.Location + element.Sections.PhysicalSections.FirstOrDefault().Item.Tube.Cx, IntervalType.Closed, IntervalType.Open);
                     if (elementInterval.CompareToPoint(proposedLocation) == 0)
                     {
-                        result = NextAvailableLocation(proposedLocation - sectionLength, currentElement);
+                        result = NextAvailableLocation(proposedLocation - (sectionLength > Length.Zero ? sectionLength : elementInterval.Length), currentElement);
                     }
                 }
             }
