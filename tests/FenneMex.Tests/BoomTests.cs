@@ -154,6 +154,18 @@ public class BoomTests
         Assert.InRange(results.VMax.MilesPerHour, vMax * 0.99, vMax);
     }
 
+    /// <summary>With its only element removed, the antenna's length and stress are the boom's.</summary>
+    [Fact]
+    public void ABoomWithoutElementsSetsTheAntennasLengthAndStress()
+    {
+        using var design = CalculationDesign.Yagi();
+
+        design.Boom.WithoutElement(design.Element);
+
+        Assert.Equal(120, design.Antenna.ExposedLength.Inches, 6);
+        Assert.Equal(design.Boom.StressCombined, design.Antenna.StressCombined);
+    }
+
     [Fact]
     public void MountingAtTheCentreOfGravityBalancesTheWeights()
     {

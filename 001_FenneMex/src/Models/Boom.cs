@@ -191,13 +191,13 @@ public sealed class Boom : YMBase, IDisposable
             : Speed.FromMilesPerHour(0);
 
     /// <summary>
-    /// Max throws when there are no elements, unlike the guarded properties above.
+    /// Like the guarded properties above, these report zero when there are no elements.
     /// </summary>
     public Length MaxElementExposedLength =>
-        Length.FromInches(Elements.Select(a => Length.From(a.Sections.ExposedLength.Value, LengthUnit.Inch).Value).Max());
+        Length.FromInches(Elements.Select(a => Length.From(a.Sections.ExposedLength.Value, LengthUnit.Inch).Value).DefaultIfEmpty().Max());
 
     public Pressure MaxElementStressCombined =>
-        Pressure.FromPoundsForcePerSquareInch(Elements.Select(a => Pressure.From(a.Sections.StressCombined.PoundsForcePerSquareInch, PressureUnit.PoundForcePerSquareInch).PoundsForcePerSquareInch).Max());
+        Pressure.FromPoundsForcePerSquareInch(Elements.Select(a => Pressure.From(a.Sections.StressCombined.PoundsForcePerSquareInch, PressureUnit.PoundForcePerSquareInch).PoundsForcePerSquareInch).DefaultIfEmpty().Max());
 
     public decimal ElementsCost => Elements.Select(x => x.Cost).Sum();
 
