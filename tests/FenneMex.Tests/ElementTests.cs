@@ -102,6 +102,15 @@ public class ElementTests
         Assert.Equal(HandWorked.Stress(weightMoment, windMoment, 0.5, 0.058), element.Stress.PoundsForcePerSquareInch, 2);
     }
 
+    /// <summary>Seen from 10 ft, the element at 30 in with its 36 in half is √(90² + 36²) in out.</summary>
+    [Fact]
+    public void RadiusFromAnOffsetInFeet()
+    {
+        using var design = CalculationDesign.Yagi();
+
+        Assert.Equal(Math.Sqrt(90 * 90 + 36 * 36), design.Element.Radius(Length.FromFeet(10)).Inches, 6);
+    }
+
     /// <summary>ElementResultsViewModel doubles the half's totals; the rest are the half's.</summary>
     [Fact]
     public void ElementResultsCoverBothHalves()

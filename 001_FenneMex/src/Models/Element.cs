@@ -117,9 +117,9 @@ namespace FenneMex.Models
         public Length Radius(Length adjacentOffset)
         {
             // Absolute offset along the boom. The result is the hypotenuse with the section
-            // radius, for example 3 in and 4 in give 5 in. Both Values are read as inches.
+            // radius, for example 3 in and 4 in give 5 in. Both are taken in inches.
             var xPortion = Location > adjacentOffset ? Location - adjacentOffset : adjacentOffset - Location;
-            return UnitsNet.Length.FromInches(Math.Sqrt(Math.Abs((xPortion.Value * xPortion.Value) + (Sections.Radius.Value * Sections.Radius.Value))));
+            return UnitsNet.Length.FromInches(Math.Sqrt(Math.Abs((xPortion.Inches * xPortion.Inches) + (Sections.Radius.Inches * Sections.Radius.Inches))));
         }
         public Area HorizontalProjectedArea(Length iceThickness)
         {
