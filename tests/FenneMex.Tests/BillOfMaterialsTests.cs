@@ -196,4 +196,15 @@ public class BillOfMaterialsTests : IDisposable
         Assert.Contains(lines, l => l.StartsWith("* "));
         Assert.Contains(lines, l => l.StartsWith("** "));
     }
+
+    /// <summary>A 2 m cut is 78.74 in, past the 72 in stock it is priced against.</summary>
+    [Fact]
+    public void ACutInMetresIsMeasuredInInches()
+    {
+        var item = new BillOfMaterials.LineItem("ET-0750", "tube", "tube", Length.FromMeters(2), 1, new UnitCost(18.00M, Length.FromInches(72)));
+
+        Assert.Equal(200 / 2.54, item.RequiredLength.Inches, 6);
+        Assert.True(item.ExceedsAvailableUnitLength);
+        Assert.Equal(0.00M, item.Amount);
+    }
 }

@@ -48,11 +48,10 @@ public partial class BillOfMaterials
         public string Description { get; set; }
 
         /// <summary>
-        /// Adds the cut values as numbers and reads them as inches, so the total is correct only
-        /// for cuts stored in inches.
+        /// Adds the cuts in inches, whatever unit each cut is stored in.
         /// </summary>
         public Length RequiredLength =>
-            Length.FromInches(Cuts.Select(x => x.Value).Sum());
+            Length.FromInches(Cuts.Select(x => x.Inches).Sum());
 
         public List<Length> Cuts
         {
