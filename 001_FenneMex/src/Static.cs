@@ -14,7 +14,8 @@ public static class Static
   {
     get
     {
-      // The invariant culture has an empty name, which RegionInfo rejects.
+      // The invariant culture has an empty name, which RegionInfo rejects, so it takes the
+      // process's current region; a neutral culture takes the region of its specific culture.
       var cultureName = CultureInfo.CurrentCulture.Name;
 
       // The cache holds one region and is rebuilt only when the culture name changes.
@@ -23,7 +24,7 @@ public static class Static
         return _cachedRegionInfo;
       }
 
-      _cachedRegionInfo = new RegionInfo( cultureName );
+      _cachedRegionInfo = cultureName.Length == 0 ? RegionInfo.CurrentRegion : new RegionInfo( CultureInfo.CreateSpecificCulture( cultureName ).Name );
       _cachedCultureName = cultureName;
 
       return _cachedRegionInfo;

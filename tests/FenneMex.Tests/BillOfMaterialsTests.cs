@@ -135,6 +135,27 @@ public class BillOfMaterialsTests : IDisposable
         }
     }
 
+    /// <summary>A neutral culture takes its specific culture's region; the invariant culture, the process's region.</summary>
+    [Fact]
+    public void NeutralAndInvariantCulturesGetARegion()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            using DataService<Antenna> service = LoadCatalogue();
+            Antenna antenna = BuildDesign(service);
+
+            CultureInfo.CurrentCulture = new CultureInfo("en");
+            Assert.All(new BillOfMaterials(antenna, service.IsLicensed).Images, png => Assert.Equal((816, 1056), PngSize(png)));
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            Assert.NotEmpty(new BillOfMaterials(antenna, service.IsLicensed).Images);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
     [Fact]
     public void UnlicensedBillStopsTablesAfterThreeRows()
     {
