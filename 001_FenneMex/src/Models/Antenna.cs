@@ -349,9 +349,9 @@ namespace FenneMex.Models
         {
             var temp = newValue;
             if (string.IsNullOrWhiteSpace(newValue)) temp = string.Empty;
-            // The comparison ignores case, so renaming "antenna" to "Antenna" leaves the stored
-            // name unchanged. Null or whitespace-only input becomes an empty name.
-            if (!temp.Equals(Name, StringComparison.CurrentCultureIgnoreCase))
+            // The comparison heeds case, so renaming "antenna" to "Antenna" changes the stored
+            // name. Null or whitespace-only input becomes an empty name.
+            if (!temp.Equals(Name, StringComparison.Ordinal))
             {
                 Name = temp;
                 return this;

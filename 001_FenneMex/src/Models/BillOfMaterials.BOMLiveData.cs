@@ -29,7 +29,7 @@ public partial class BillOfMaterials
                         1,
                         s.Item.Tube.BestUnitCost(s.Item.Length)))
                     .OrderBy(li => li.Description)
-                    .SkipWhile(s => s.RequiredLength.CompareTo(Length.Zero) == 0);
+                    .Where(s => s.RequiredLength.CompareTo(Length.Zero) != 0);
             }
             else
             {
@@ -58,7 +58,7 @@ public partial class BillOfMaterials
                 // and merged later by grouping.
                 lineItems = booms.Union(mounting)
                     .OrderBy(li => li.Description)
-                    .SkipWhile(s => s.RequiredLength.CompareTo(Length.Zero) == 0);
+                    .Where(s => s.RequiredLength.CompareTo(Length.Zero) != 0);
             }
             
             return new BOMModel(antenna, lineItems);
