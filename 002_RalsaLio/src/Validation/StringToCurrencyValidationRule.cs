@@ -6,8 +6,9 @@ public class StringToCurrencyValidationRule : ValidationRule
     {
         ArgumentNullException.ThrowIfNull(value);
 
-        // Currency style allows a symbol and culture grouping; negative amounts fail.
-        if (decimal.TryParse(value.ToString().Trim(), NumberStyles.Currency, cultureInfo, out decimal result) && result >= 0.0m)
+        // Currency style allows a symbol and culture grouping; negative amounts fail. The current
+        // culture is used, as NumberToCurrencyConverter shows and reads the amount in it.
+        if (decimal.TryParse(value.ToString().Trim(), NumberStyles.Currency, CultureInfo.CurrentCulture, out decimal result) && result >= 0.0m)
         {
             return new(true, null);
         }
