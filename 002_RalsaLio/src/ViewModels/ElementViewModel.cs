@@ -294,9 +294,10 @@ namespace RalsaLio.ViewModels
         private void OnAddElement()
         {
             if (!CanAddElement()) return;
-            // A copy of the current element is added when it has sections; otherwise a new empty
-            // element is built from the antenna prerequisites.
-            var newElement = Element.PhysicalSections.Any() ? Element.Copy() : new Element(Antenna.CalculationPrerequisites);
+            // A copy of the current element is added when there is one and it has sections;
+            // otherwise (also on an empty boom) a new empty element is built from the antenna
+            // prerequisites.
+            var newElement = Elements.Any() && Element.PhysicalSections.Any() ? Element.Copy() : new Element(Antenna.CalculationPrerequisites);
 
             Antenna.Boom.WithElement(newElement);
             // The new element is appended, so its index is Count - 1.
