@@ -283,10 +283,11 @@ namespace RalsaLio.ViewModels
             if (!CanExpandSectionNode()) return;
 
             pendingSelectedIndex = SelectedIndex;
-            // Expand, contract and shift do not rebuild the list here. The SetPropertyValue change
-            // to Boom goes through the antenna message path, and ReceiveAntennaMessage then
-            // rebuilds and applies pendingSelectedIndex.
+            // Expand, contract and shift may merge or split sections, and no antenna message
+            // follows the SetPropertyValue change to Boom, so the list is rebuilt here; the
+            // rebuild applies pendingSelectedIndex.
             SetPropertyValue(this, Boom, () => Boom.WithExpandSection(SelectedSectionViewModel!.Node), nameof(Boom));
+            RebuildPhysicalSections();
 
             CanExecute();
         }
@@ -297,6 +298,7 @@ namespace RalsaLio.ViewModels
 
             pendingSelectedIndex = SelectedIndex;
             SetPropertyValue(this, Boom, () => Boom.WithContractSection(SelectedSectionViewModel!.Node), nameof(Boom));
+            RebuildPhysicalSections();
 
             CanExecute();
         }
@@ -307,6 +309,7 @@ namespace RalsaLio.ViewModels
 
             pendingSelectedIndex = SelectedIndex;
             SetPropertyValue(this, Boom, () => Boom.WithShiftSectionRight(SelectedSectionViewModel!.Node), nameof(Boom));
+            RebuildPhysicalSections();
 
             CanExecute();
         }
@@ -317,6 +320,7 @@ namespace RalsaLio.ViewModels
 
             pendingSelectedIndex = SelectedIndex;
             SetPropertyValue(this, Boom, () => Boom.WithShiftSectionLeft(SelectedSectionViewModel!.Node), nameof(Boom));
+            RebuildPhysicalSections();
 
             CanExecute();
         }

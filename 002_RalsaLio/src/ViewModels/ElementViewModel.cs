@@ -414,11 +414,12 @@ namespace RalsaLio.ViewModels
 
             pendingSelectedIndex = SelectedIndex;
 
-            // Expand, contract and shift do not rebuild here; the pending index is applied when
-            // the refresh message arrives.
+            // Expand, contract and shift may merge sections, so the rows are rebuilt here like
+            // after an insert; the rebuild applies the pending index.
             SetPropertyValue(this, Element,
             () => Element.WithExpandSection(SelectedSectionViewModel.Node),
             nameof(Element));
+            RebuildPhysicalSections(); // will consume pendingSelectedIndex
             CanExecute();
 
         }
@@ -432,6 +433,7 @@ namespace RalsaLio.ViewModels
             SetPropertyValue(this, Element,
             () => Element.WithContractSection(SelectedSectionViewModel.Node),
             nameof(Element));
+            RebuildPhysicalSections(); // will consume pendingSelectedIndex
             CanExecute();
         }
 
@@ -444,6 +446,7 @@ namespace RalsaLio.ViewModels
             SetPropertyValue(this, Element,
             () => Element.WithShiftSectionRight(SelectedSectionViewModel.Node),
             nameof(Element));
+            RebuildPhysicalSections(); // will consume pendingSelectedIndex
             CanExecute();
 
         }
@@ -456,6 +459,7 @@ namespace RalsaLio.ViewModels
             SetPropertyValue(this, Element,
             () => Element.WithShiftSectionLeft(SelectedSectionViewModel.Node),
             nameof(Element));
+            RebuildPhysicalSections(); // will consume pendingSelectedIndex
             CanExecute();
         }
 
@@ -493,8 +497,8 @@ namespace RalsaLio.ViewModels
         {
             await base.ReceiveRefreshAllMessageAsync();
 
-            // A pending index set by an expand, contract or shift is applied here after the base
-            // refresh, and only if it is inside the current row count; otherwise it stays pending.
+            // A pending index still left after a rebuild is applied here after the base refresh,
+            // and only if it is inside the current row count; otherwise it stays pending.
             if (pendingSelectedIndex >= 0 && pendingSelectedIndex < physicalSections.Count)
             {
                 // explicit promotion so ListBox can’t “stick” at 0
