@@ -182,9 +182,9 @@ public class YMViewModelBase : ObservableRecipient, INotifyDirtyData
             return null;
         }
 
-        // Lookups here use the bare property name, while CheckDataChange stores
-        // "TypeName:PropertyName" keys.
-        return !Changes.ContainsKey(propertyName) ? null : Changes[propertyName];
+        // Looked up under the "TypeName:PropertyName" key that CheckDataChange stores.
+        string key = $"{GetType()}:{propertyName}";
+        return !Changes.ContainsKey(key) ? null : Changes[key];
     }
 
     public void ClearChangedData()
@@ -249,10 +249,11 @@ public class YMViewModelBase : ObservableRecipient, INotifyDirtyData
         string key = $"{source.GetType()}:{propertyName}";
 
         // An entry that already exists holds the original value, so it is removed only when the
-        // edit returns the property to that value.
+        // edit returns the property to that value. An element or boom changed in place is still
+        // the stored instance, which is no return to the original.
         if (Changes.ContainsKey(key))
         {
-            if (Changes[key].Equals(newPropertyValue))
+            if (!ReferenceEquals(Changes[key], newPropertyValue) && Changes[key].Equals(newPropertyValue))
             {
                 _ = Changes.TryRemove(key, out _);
                 RaiseDataChanged(propertyName);
