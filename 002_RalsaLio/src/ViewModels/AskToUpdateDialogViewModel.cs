@@ -36,9 +36,9 @@ namespace RalsaLio.ViewModels
         {
             get
             {
-                // The installed version comes from BaseRelease and the offered one from
-                // TargetFullRelease, with each part on its own line.
-                return $"{Resources.ANewerVersionIsAvailable} {Environment.NewLine}{Resources.CurrentVersion} - {this.updateInfo.BaseRelease.Version}{Environment.NewLine}{Resources.NewVersion} - {this.updateInfo.TargetFullRelease.Version}{Environment.NewLine}{Resources.WouldYouLikeToUpdateAndRestart}";
+                // The installed version comes from BaseRelease (empty when the feed gives none) and
+                // the offered one from TargetFullRelease, with each part on its own line.
+                return $"{Resources.ANewerVersionIsAvailable} {Environment.NewLine}{Resources.CurrentVersion} - {this.updateInfo.BaseRelease?.Version}{Environment.NewLine}{Resources.NewVersion} - {this.updateInfo.TargetFullRelease.Version}{Environment.NewLine}{Resources.WouldYouLikeToUpdateAndRestart}";
             }
         }
 

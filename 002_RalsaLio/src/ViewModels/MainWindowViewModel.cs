@@ -1021,10 +1021,23 @@ namespace RalsaLio.ViewModels
             }
 
             // Check for updates
-            UpdateInfo? updateInfo = await updateManager.CheckForUpdatesAsync();
+            UpdateInfo? updateInfo;
+            try
+            {
+                updateInfo = await updateManager.CheckForUpdatesAsync();
+            }
+            catch (Exception e)
+            {
+                // An update server that cannot be reached is told to the user on a manual check;
+                // the startup check returns quietly, so the startup file still opens.
+                if (showNoUpdateDialog)
+                    Messenger.Send(new NotificationMessage(e.Message ?? ""));
+                return;
+            }
 
-            //Is this a different to the installed version?
-            if (updateInfo != null && updateInfo.TargetFullRelease.Version != updateInfo.BaseRelease.Version)
+            //Is this a different to the installed version? BaseRelease may be null (no base
+            //release for delta updates), and then only the target is known.
+            if (updateInfo != null && updateInfo.TargetFullRelease.Version != updateInfo.BaseRelease?.Version)
             {
                 Serilog.Log.Information($"Version {updateInfo.TargetFullRelease.Version} is available");
                 AskToUpdate(updateInfo);
@@ -1088,7 +1101,16 @@ namespace RalsaLio.ViewModels
                 Serilog.Log.Information($"New Version: {update.TargetFullRelease}");
 
                 Serilog.Log.Information("Downloading new version");
-                await updateManager.DownloadUpdatesAsync(update);
+                try
+                {
+                    await updateManager.DownloadUpdatesAsync(update);
+                }
+                catch (Exception e)
+                {
+                    // A failed download is told to the user, and the installed version keeps running.
+                    Messenger.Send(new NotificationMessage(e.Message ?? ""));
+                    return;
+                }
 
                 Serilog.Log.Information("About to apply update and restart");
                 // This call restarts the application, so no code after it in this method should be
