@@ -11,7 +11,7 @@ public class StringToAreaValidationRule : ValidationRule
         Regex regex = new(@"^[0-9.,]+$");
 
         if (value is Area ||
-        regex.IsMatch(value.ToString().Trim()) ||
+        (regex.IsMatch(value.ToString().Trim()) && double.TryParse(value.ToString().Trim(), NumberStyles.Number, CultureInfo.CurrentCulture, out _)) ||
         (Area.TryParse(value.ToString().Trim(), CultureInfo.CurrentCulture, out Area result) && result >= Area.Zero))
         {
             return new(true, null);

@@ -10,7 +10,7 @@ public class StringToLengthValidationRule : ValidationRule
         Regex regex = new(@"^[0-9.,]+$");
 
         if (value is Length ||
-        regex.IsMatch(value.ToString().Trim()) ||
+        (regex.IsMatch(value.ToString().Trim()) && double.TryParse(value.ToString().Trim(), NumberStyles.Number, CultureInfo.CurrentCulture, out _)) ||
         (Length.TryParse(value.ToString(), CultureInfo.CurrentCulture, out Length result) && result >= Length.Zero))
         {
             return new(true, null);

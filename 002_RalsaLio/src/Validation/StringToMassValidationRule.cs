@@ -10,7 +10,7 @@ public class StringToMassValidationRule : ValidationRule
         Regex regex = new(@"^[0-9.,]+$");
 
         if (value is Mass ||
-        regex.IsMatch(value.ToString().Trim()) ||
+        (regex.IsMatch(value.ToString().Trim()) && double.TryParse(value.ToString().Trim(), NumberStyles.Number, CultureInfo.CurrentCulture, out _)) ||
         (Mass.TryParse(value.ToString().Trim(), CultureInfo.CurrentCulture, out Mass result) && result >= Mass.Zero))
         {
             return new(true, null);

@@ -10,7 +10,7 @@ public class StringToTorqueValidationRule : ValidationRule
         Regex regex = new(@"^[0-9.,]+$");
 
         if (value is Torque ||
-        regex.IsMatch(value.ToString().Trim()) ||
+        (regex.IsMatch(value.ToString().Trim()) && double.TryParse(value.ToString().Trim(), NumberStyles.Number, CultureInfo.CurrentCulture, out _)) ||
         (Torque.TryParse(value.ToString().Trim(), CultureInfo.CurrentCulture, out Torque result) && result >= Torque.Zero))
         {
             return new(true, null);

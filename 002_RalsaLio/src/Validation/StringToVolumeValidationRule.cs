@@ -9,8 +9,8 @@ using RalsaLio.Properties;
 namespace RalsaLio.Validation
 {
     /// <summary>
-    /// Accepts a Volume instance, a string of only digits, dots and commas, or text UnitsNet parses
-    /// in the current culture as a non-negative volume.
+    /// Accepts a Volume instance, a string of only digits, dots and commas that parses as a number,
+    /// or text UnitsNet parses in the current culture as a non-negative volume.
     /// </summary>
     public class StringToVolumeValidationRule : ValidationRule
     {
@@ -18,10 +18,10 @@ namespace RalsaLio.Validation
         {
             ArgumentNullException.ThrowIfNull(value);
             var numberRegex = new Regex(@"^[0-9.,]+$");
-            // The digit-only branch passes strings like "1,2.3" unparsed, and negative numbers
-            // fail it because '-' is excluded.
+            // The digit-only branch must also parse as a number in the current culture, as the
+            // converter parses it; negative numbers fail it because '-' is excluded.
             var success = value is Volume ||
-                          numberRegex.IsMatch(value.ToString().Trim()) ||
+                          numberRegex.IsMatch(value.ToString().Trim()) && double.TryParse(value.ToString().Trim(), NumberStyles.Number, CultureInfo.CurrentCulture, out _) ||
                           Volume.TryParse(value.ToString().Trim(), CultureInfo.CurrentCulture, out var parsed) && parsed >= Volume.Zero;
 
             return success ? new ValidationResult(true, null) : new ValidationResult(false, Resources.ValidationVolume);
