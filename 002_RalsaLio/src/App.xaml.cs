@@ -199,8 +199,8 @@ namespace RalsaLio
             {
                 Log.Information("Register File Extensions: " + basePath);
                 var asm = Assembly.GetExecutingAssembly();
-                var stream = asm.GetManifestResourceStream("RalsaLio.reg");
-                var reader = new StreamReader(stream);
+                using var stream = asm.GetManifestResourceStream("RalsaLio.reg");
+                using var reader = new StreamReader(stream);
                 var text = reader.ReadToEnd();
                 // Backslashes in the path are doubled because .reg file strings treat a backslash
                 // as an escape. For example, C:\App becomes C:\\App.
@@ -208,8 +208,10 @@ namespace RalsaLio
                 var path = System.IO.Path.GetTempPath() + Guid.NewGuid().ToString() + ".reg";
                 System.IO.File.WriteAllText(path, text);
                 // The silent regedit import must finish before startup continues. The temporary
-                // .reg file is left in the temp folder.
-                System.Diagnostics.Process.Start("regedit.exe", "/s \"" + path + "\"").WaitForExit();
+                // .reg file is then deleted.
+                using var regedit = System.Diagnostics.Process.Start("regedit.exe", "/s \"" + path + "\"");
+                regedit.WaitForExit();
+                System.IO.File.Delete(path);
             }
         }
 
@@ -220,12 +222,14 @@ namespace RalsaLio
         static void UnRegisterFileTypes()
         {
             var asm = Assembly.GetExecutingAssembly();
-            var stream = asm.GetManifestResourceStream("RalsaLioDelete.reg");
-            var reader = new StreamReader(stream);
+            using var stream = asm.GetManifestResourceStream("RalsaLioDelete.reg");
+            using var reader = new StreamReader(stream);
             var text = reader.ReadToEnd();
             var path = System.IO.Path.GetTempPath() + Guid.NewGuid().ToString() + ".reg";
             System.IO.File.WriteAllText(path, text);
-            System.Diagnostics.Process.Start("regedit.exe", "/s \"" + path + "\"").WaitForExit();
+            using var regedit = System.Diagnostics.Process.Start("regedit.exe", "/s \"" + path + "\"");
+            regedit.WaitForExit();
+            System.IO.File.Delete(path);
         }
     }
 }

@@ -149,12 +149,13 @@ namespace RalsaLio.ViewModels
         }
 
         /// <summary>
-        /// Only width and wall thickness are checked for non-zero; DimensionY and Material are not,
-        /// and negative values pass.
+        /// Width, second dimension (the width itself for a symmetrical shape) and wall thickness are
+        /// checked for non-zero; Material is not, and negative values pass.
         /// </summary>
         private bool CanSave()
         {
             return this.DimensionX.CompareTo(Length.Zero) != 0 &&
+                this.DimensionY.CompareTo(Length.Zero) != 0 &&
                 this.Thickness.CompareTo(Length.Zero) != 0;
         }
 

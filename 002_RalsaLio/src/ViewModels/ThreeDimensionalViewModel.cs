@@ -336,10 +336,10 @@ namespace RalsaLio.ViewModels
                 return;
             }
 
-            // This Where tests the raw ReflectorSupport distance, not the mount point minus the
-            // support where the line actually ends.
+            // The Where uses the reflector-side point, mount point minus support, where the line
+            // ends.
             double elementRadiusAtMountPointPlusSupport = Antenna.Boom.PhysicalSections
-                .Where(a => a.Item.Interval.Contains(Antenna.Boom.ReflectorSupport))
+                .Where(a => a.Item.Interval.Contains(Antenna.Boom.MountPoint - Antenna.Boom.ReflectorSupport))
                 .DefaultIfEmpty(Antenna.Boom.Sections.PhysicalSections.First())
                 .Select(a => a.Item.Tube.EquivalentRadius).Max().Value;
             LinesVisual3D line = new()
