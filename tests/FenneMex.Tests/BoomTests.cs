@@ -1,3 +1,4 @@
+using FenneMex.Enumerations;
 using FenneMex.Models;
 
 namespace FenneMex.Tests;
@@ -179,5 +180,33 @@ public class BoomTests
         double outer = HandWorked.Weight(2, 0.125, 72), inner = HandWorked.Weight(1.75, 0.125, 72), element = HandWorked.Weight(0.5, 0.058, 72);
         double centre = (outer * 36 + inner * 96 + element * 126) / (outer + inner + element);
         Assert.Equal(centre, design.Boom.MountPoint.Inches, 5);
+    }
+
+    // The intervals the boom's sections are cut into.
+    private static Interval Span(double start, double end, IntervalType lower = IntervalType.Closed, IntervalType upper = IntervalType.Closed) =>
+        new(Length.FromInches(start), Length.FromInches(end), lower, upper);
+
+    [Fact]
+    public void IntervalsFromOneStartOrderByTheirEnds()
+    {
+        Interval outer = Span(0, 10, upper: IntervalType.Open), inner = Span(0, 5);
+
+        Assert.Equal(1, outer.CompareTo(inner));
+        Assert.Equal(5, outer.Overlap(inner).Inches, 6);
+    }
+
+    [Fact]
+    public void AnOpenStartDoesNotContainAClosedOneAtTheSamePoint()
+    {
+        Assert.False(Span(0, 10, IntervalType.Open).Contains(Span(0, 5)));
+    }
+
+    [Fact]
+    public void OriginPastTheEndKeepsTheIntervalAndItsLength()
+    {
+        Interval span = Span(2, 10);
+
+        Assert.Equal(Span(0, 8), span.OriginAt(Length.FromInches(12)).Item1);
+        Assert.Equal(Span(2, 10), span);
     }
 }

@@ -160,12 +160,12 @@ namespace FenneMex.Models
 			bool b1 = Start.CompareTo(other.Start) <= 0;
 			bool b2 = End.CompareTo(other.End) >= 0;
 
-			// When the endpoints match but the intervals are not equal, the bound types differ. A
-			// closed bound here contains the other's bound; an open one does not.
-			if (Start.CompareTo(other.Start) == 0 && End.CompareTo(other.End) == 0)
+			// Where an endpoint is shared, the bound types decide it. A closed bound here contains
+			// the other's bound; an open one contains only an open one.
+			if (Start.CompareTo(other.Start) == 0 || End.CompareTo(other.End) == 0)
 			{
-				bool b3 = (LowerBoundIntervalType == IntervalType.Closed) || ((LowerBoundIntervalType == other.LowerBoundIntervalType) && (LowerBoundIntervalType == IntervalType.Open));
-				bool b4 = (UpperBoundIntervalType == IntervalType.Closed) || ((UpperBoundIntervalType == other.UpperBoundIntervalType) && (UpperBoundIntervalType == IntervalType.Open));
+				bool b3 = (Start.CompareTo(other.Start) != 0) || (LowerBoundIntervalType == IntervalType.Closed) || ((LowerBoundIntervalType == other.LowerBoundIntervalType) && (LowerBoundIntervalType == IntervalType.Open));
+				bool b4 = (End.CompareTo(other.End) != 0) || (UpperBoundIntervalType == IntervalType.Closed) || ((UpperBoundIntervalType == other.UpperBoundIntervalType) && (UpperBoundIntervalType == IntervalType.Open));
 
 				return (b1 && b2 && b3 && b4);
 			}
@@ -333,7 +333,7 @@ namespace FenneMex.Models
 					}
 					else
 					{
-						return 0;
+						return End.CompareTo(other.End);
 					}
 				}
 			}
@@ -575,9 +575,8 @@ namespace FenneMex.Models
 				}
 				else
 				{
-					// This call changes this instance in place. End is set from Length after Start
-					// has already been set to 0.
-					return new Tuple<Interval, Interval>(this.WithStart(Length.FromInches(0)).WithEnd(Length), new Interval(Length.FromInches(0), Length.FromInches(0), LowerBoundIntervalType, UpperBoundIntervalType));
+					// The whole interval lies before location: a new [0, Length], this instance unchanged.
+					return new Tuple<Interval, Interval>(new Interval(Length.FromInches(0), Length, LowerBoundIntervalType, UpperBoundIntervalType), new Interval(Length.FromInches(0), Length.FromInches(0), LowerBoundIntervalType, UpperBoundIntervalType));
 				}
 			}
 		}
