@@ -182,6 +182,16 @@ public class BoomTests
         Assert.Equal(centre, design.Boom.MountPoint.Inches, 5);
     }
 
+    [Fact]
+    public void AnElementsLoadIsFoundInAnyUnit()
+    {
+        using var design = CalculationDesign.Yagi();
+        PointLoad load = design.Boom.ElementPointLoads().Single();
+
+        // The element sits at 30 in, that is 2.5 ft.
+        Assert.Contains(new PointLoad(Length.FromFeet(2.5), load.Weight), new HashSet<PointLoad> { load });
+    }
+
     // The intervals the boom's sections are cut into.
     private static Interval Span(double start, double end, IntervalType lower = IntervalType.Closed, IntervalType upper = IntervalType.Closed) =>
         new(Length.FromInches(start), Length.FromInches(end), lower, upper);

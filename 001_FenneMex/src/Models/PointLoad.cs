@@ -50,9 +50,9 @@ namespace FenneMex.Models
 
 		public override int GetHashCode()
 		{
-			// The tuple hash may depend on the unit, while Equals does not, so equal loads in
-			// different units can hash differently.
-			return (Location, Weight).GetHashCode() * 421;
+			// Hashed in fixed units, as Equals compares across units, so equal loads in
+			// different units hash alike.
+			return (Location.Inches, Weight.PoundsForce).GetHashCode() * 421;
 		}
 	}
 }
