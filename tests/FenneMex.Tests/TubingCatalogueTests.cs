@@ -227,6 +227,18 @@ public class TubingCatalogueTests : IDisposable
         Assert.Equal(3, service.Tubes.Count);
     }
 
+    [Theory]
+    [InlineData("Ellipse")]
+    [InlineData("Rectangle")]
+    public void AWallThickerThanHalfTheShortSideIsInvalid(string shape)
+    {
+        // A 2 × 2 in tube with a 0.3 in wall, its height then cut to 0.5 in: nothing is left inside.
+        Tube tube = TubeFactory.Create(Shape.FromName(shape), Steel(), Length.FromInches(2), Length.FromInches(2), Length.FromInches(0.3))
+            .WithDimensionY(Length.FromInches(0.5));
+
+        Assert.False(tube.IsValid());
+    }
+
     [Fact]
     public void AddTubeWithTheDefaultActionAndNoHandlerStoresNothing()
     {

@@ -299,7 +299,7 @@ namespace FenneMex.Models
                 return t.Material.IsValid()
                        && t.Thickness >= Length.Zero
                        && (t.DimensionX >= Length.Zero || t.DimensionY >= Length.Zero)
-                       && (t.Thickness * 2d <= t.DimensionX || t.Thickness * 2d <= t.DimensionY);
+                       && (t.Thickness * 2d <= t.DimensionX && t.Thickness * 2d <= t.DimensionY);
             }
 
             /// <summary>
@@ -595,7 +595,7 @@ namespace FenneMex.Models
                 return t.Material.IsValid()
                        && t.Thickness >= Length.Zero
                        && (t.DimensionY >= Length.Zero || t.DimensionX >= Length.Zero)
-                       && (t.Thickness * 2d <= t.DimensionY || t.Thickness * 2d <= t.DimensionX);
+                       && (t.Thickness * 2d <= t.DimensionY && t.Thickness * 2d <= t.DimensionX);
             }
 
             /// <summary>
