@@ -275,6 +275,18 @@ public class TubingCatalogueTests : IDisposable
     }
 
     [Fact]
+    public void APartWithoutLinkOrNotesIsUpdatedWhenAddedAgain()
+    {
+        using DataService<Antenna> service = LoadCatalogue();
+        Tube tube = service.Tubes.First();
+
+        service.AddPart(tube, new Part("B-1000-058", null!, new UnitCost(30.00M, Length.FromFeet(12)), null!));
+        service.AddPart(tube, new Part("B-1000-058", null!, new UnitCost(32.00M, Length.FromFeet(12)), null!));
+
+        Assert.Equal(32.00M, tube.GetAllParts().Last().CostPerUnit.Cost);
+    }
+
+    [Fact]
     public void AddPartForATubeNotInTheCatalogueGivesPartEmpty()
     {
         using DataService<Antenna> service = LoadCatalogue();

@@ -8,8 +8,8 @@ namespace FenneMex.Models
 {
 	/// <summary>
 	/// The constructor sets the fields directly, so no trimming or change notification happens
-	/// there. Notes and PartDetailURL can then stay null, and Equals and GetHashCode would throw on
-	/// them.
+	/// there. A null Notes or PartDetailURL is kept as an empty string, as Equals and GetHashCode
+	/// read both.
 	/// </summary>
 	public sealed class Part : YMBase, IEquatable<Part>
 	{
@@ -34,9 +34,9 @@ namespace FenneMex.Models
 		public Part(string sku, string viewUri, UnitCost unitCost, string notes)
 		{
 			Sku = sku;
-			partDetailURL = viewUri;
+			partDetailURL = viewUri ?? string.Empty;
 			costPerUnit = unitCost;
-			this.notes = notes;
+			this.notes = notes ?? string.Empty;
 		}
 
 		public UnitCost CostPerUnit
@@ -74,7 +74,7 @@ namespace FenneMex.Models
 			get => partDetailURL;
 			private set
 			{
-				partDetailURL = value;
+				partDetailURL = value ?? string.Empty;
 				NotifyPropertyChanged();
 			}
 		}
