@@ -323,6 +323,16 @@ public class TubingCatalogueTests : IDisposable
     }
 
     [Fact]
+    public void EditingTheEmptyUnitCostLeavesTubesWithoutPartsUnpriced()
+    {
+        UnitCost.Empty.WithCost(9.00M).WithUnitLength(Length.FromFeet(6));
+        using DataService<Antenna> service = LoadCatalogue();
+
+        // The 1.125 in tube has no part, so it is priced at the empty unit cost.
+        Assert.Equal(new UnitCost(0.0M, Length.Zero), service.Tubes.ElementAt(1).BestUnitCost(Length.FromFeet(4)));
+    }
+
+    [Fact]
     public async Task UnlicensedChangesAndSavesLeaveTheTubingFileAsItWas()
     {
         using DataService<Antenna> service = LoadCatalogue();

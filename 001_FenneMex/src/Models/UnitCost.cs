@@ -13,9 +13,10 @@ namespace FenneMex.Models {
     public sealed class UnitCost : IEquatable<UnitCost> {
 
         /// <summary>
-        /// Zero cost over zero length. Tube.Cost returns 0 for a part with zero unit length.
+        /// Zero cost over zero length. Tube.Cost returns 0 for a part with zero unit length. A new
+        /// instance each time, as the With methods change the instance in place.
         /// </summary>
-        public static readonly UnitCost Empty = new(0.0M, Length.FromInches(0.0));
+        public static UnitCost Empty => new(0.0M, Length.FromInches(0.0));
 
         public UnitCost(decimal cost, Length unitLength) {
             Cost = cost;
