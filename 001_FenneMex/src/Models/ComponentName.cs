@@ -36,7 +36,7 @@ namespace FenneMex.Models
         }
         public override int GetHashCode()
         {
-            return Name.GetHashCode() * 421;
+            return StringComparer.CurrentCulture.GetHashCode(Name) * 421;
         }
 
         private static bool IsMandatoryPartBad(string? part)

@@ -155,7 +155,7 @@ namespace FenneMex.Models
 
 				hash_code ^= PartDetailURL.GetHashCode() * 421;
 				hash_code ^= CostPerUnit.GetHashCode() * 421;
-				hash_code ^= Notes.GetHashCode() * 421;
+				hash_code ^= StringComparer.CurrentCulture.GetHashCode(Notes) * 421;
 
 				return hash_code;
 			}

@@ -43,12 +43,12 @@ namespace FenneMex.Models {
                 ExposureD.Equals(x.ExposureD);
         }
         /// <summary>
-        /// Each term is multiplied by 421 before the XOR. Equal rows give equal hashes only as far
-        /// as the field hashes agree.
+        /// Each term is multiplied by 421 before the XOR. The bounds are hashed in feet, so equal
+        /// heights in feet and inches hash alike.
         /// </summary>
         public override int GetHashCode() =>
-            From.GetHashCode() * 421 ^
-                To.GetHashCode() * 421 ^
+            From.Feet.GetHashCode() * 421 ^
+                To.Feet.GetHashCode() * 421 ^
                 ExposureB.GetHashCode() * 421 ^
                 ExposureC.GetHashCode() * 421 ^
                 ExposureD.GetHashCode() * 421;
