@@ -366,17 +366,18 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
         {
             string compliedSection = FileStrategyBase.CompressSpaces(readSection);
             string[] stuff = compliedSection.Split(' ');
+            string[] lastStuff = readSectionStrings.LastOrDefault()?.Split(' ') ?? [];
             // Sections are walked last to first, so a line merges into the one just added when
-            // both start with the same first two fields and end with the same fifth and sixth
-            // fields; the third and fourth fields are summed. Example: "1 0.058 12 0.3 a b" and "1
-            // 0.058 24 0.5 a b" give "1 0.058 36 0.8 a b". Each line needs at least six
-            // space-separated fields.
-            if (readSectionStrings.Count != 0 && readSectionStrings.Last().StartsWith(stuff[0] + " " + stuff[1], StringComparison.InvariantCultureIgnoreCase) && readSectionStrings.Last().EndsWith(stuff[4] + " " + stuff[5], StringComparison.InvariantCultureIgnoreCase))
+            // both have the same first two fields and the same optional fields from the fifth on
+            // (or neither has them); the third and fourth fields are summed. Example: "1 0.058 12
+            // 0.3 a b" and "1 0.058 24 0.5 a b" give "1 0.058 36 0.8 a b", while "1 0.05 ..."
+            // stays apart from "1 0.058 ...". Each line needs at least four space-separated fields.
+            if (lastStuff.Length != 0 && lastStuff.Take(2).Concat(lastStuff.Skip(4)).SequenceEqual(stuff.Take(2).Concat(stuff.Skip(4)), StringComparer.InvariantCultureIgnoreCase))
             {
                 string[] sectionStuff = readSectionStrings.Last().Split(' ');
                 double length = FileStrategyBase.ParseDouble(sectionStuff[2]) + FileStrategyBase.ParseDouble(stuff[2]);
                 double weight = FileStrategyBase.ParseDouble(sectionStuff[3]) + FileStrategyBase.ParseDouble(stuff[3]);
-                string newSectionString = stuff[0] + " " + stuff[1] + " " + length.ToString(CultureInfo.InvariantCulture) + " " + weight.ToString(CultureInfo.InvariantCulture) + " " + stuff[4] + " " + stuff[5];
+                string newSectionString = string.Join(" ", [stuff[0], stuff[1], length.ToString(CultureInfo.InvariantCulture), weight.ToString(CultureInfo.InvariantCulture), .. stuff.Skip(4)]);
                 readSectionStrings.Remove(readSectionStrings.Last());
                 readSectionStrings.Add(newSectionString);
             }
