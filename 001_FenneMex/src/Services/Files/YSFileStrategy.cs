@@ -1,4 +1,5 @@
 using System.Collections.Frozen;
+using System.Globalization;
 using System.Runtime.Serialization;
 using System.Text;
 using Swordfish.NET.Collections;
@@ -52,10 +53,10 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         writer.WriteLine( $"Created: {DateTime.Now:MM-dd-yyyy hh:mm:ss} by RalsaLio" ); // not sure what this is used for.
         // Height is parsed back in feet. Frequency and FOS are written, but Load only reads Height
         // from this line; the blank after "freq =," keeps the pattern matching from 100 MHz up.
-        writer.WriteLine( $"freq =, {antenna.Freq.Value,7:F3}  FOS =, 1.00  Load Spec = , None,         Height =,{antenna.Height.Feet,8:F2}" );
+        writer.WriteLine( string.Create( CultureInfo.InvariantCulture, $"freq =, {antenna.Freq.Value,7:F3}  FOS =, 1.00  Load Spec = , None,         Height =,{antenna.Height.Feet,8:F2}" ) );
         // The mount point is in inches. The three zeros after Mastplate fill slots that the
         // loader's pattern expects.
-        writer.WriteLine( $"Mast Location =, {antenna.Boom.MountPoint.Value,9:F5} Mastplate, 0.00000 0.00000 0.00000" );
+        writer.WriteLine( string.Create( CultureInfo.InvariantCulture, $"Mast Location =, {antenna.Boom.MountPoint.Value,9:F5} Mastplate, 0.00000 0.00000 0.00000" ) );
         writer.WriteLine( $"Units =, Imperial" );
 
         // boom section details
@@ -64,7 +65,7 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         // LoadBoom tokenizes. This line and the element header need at least one section and one
         // element, because First() throws on an empty sequence.
         writer.WriteLine(
-            $"Boom Sections, {antenna.Boom.Sections.Count,2:F0} {boomSections.First().Item.Tube.Material.Name}, {boomSections.First().Item.Tube.Material.YieldStrength.Value,6:F0} {boomSections.First().Item.Tube.Material.YieldStrength.Value,6:F0}"
+            string.Create( CultureInfo.InvariantCulture, $"Boom Sections, {antenna.Boom.Sections.Count,2:F0} {boomSections.First().Item.Tube.Material.Name}, {boomSections.First().Item.Tube.Material.YieldStrength.Value,6:F0} {boomSections.First().Item.Tube.Material.YieldStrength.Value,6:F0}" )
         );
 
         // boom section breakdown
@@ -73,14 +74,14 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
             // Sections are written in PhysicalSections order with their exposed lengths. LoadBoom
             // reads them top to bottom and builds locations as a running total in that order.
             writer.WriteLine(
-                $"{section.Item.Tube.DimensionX.Value,7:F3} {section.Item.Tube.Thickness.Value,10:F5} {section.ExposedLength.Value,9:F5}   0"
+                string.Create( CultureInfo.InvariantCulture, $"{section.Item.Tube.DimensionX.Value,7:F3} {section.Item.Tube.Thickness.Value,10:F5} {section.ExposedLength.Value,9:F5}   0" )
             );
         }
 
         // element details
         List<Element> elements = antenna.Boom.Elements.ToList();
         writer.WriteLine(
-            $"{antenna.Boom.Elements.Count,2:F0} Elements, {elements.First().PhysicalSections.First().Item.Tube.Material.Name}, {elements.First().PhysicalSections.First().Item.Tube.Material.YieldStrength.Value,6:F0} {elements.First().PhysicalSections.First().Item.Tube.Material.YieldStrength.Value,6:F0}"
+            string.Create( CultureInfo.InvariantCulture, $"{antenna.Boom.Elements.Count,2:F0} Elements, {elements.First().PhysicalSections.First().Item.Tube.Material.Name}, {elements.First().PhysicalSections.First().Item.Tube.Material.YieldStrength.Value,6:F0} {elements.First().PhysicalSections.First().Item.Tube.Material.YieldStrength.Value,6:F0}" )
         );
         // LoadElements skips exactly this line and the next one, so adding or removing header
         // lines here breaks loading.
@@ -91,12 +92,12 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         {
             // Mount weight, A1 and A2 are always written as zero. The name carries its trailing
             // comma because the loader's pattern splits on "{Name},".
-            writer.WriteLine( $"{elem.Name + ",",-23} {elem.Location.Value,9:F5} {elem.PhysicalSections.Count(),8:F0} {Length.Zero.Value,16:F4} {Length.Zero.Value,8:F4} {Length.Zero.Value,8:F4}" );
+            writer.WriteLine( string.Create( CultureInfo.InvariantCulture, $"{elem.Name + ",",-23} {elem.Location.Value,9:F5} {elem.PhysicalSections.Count(),8:F0} {Length.Zero.Value,16:F4} {Length.Zero.Value,8:F4} {Length.Zero.Value,8:F4}" ) );
             // Sections are written in reverse. LoadElements reads each block bottom-up, which
             // restores the original order.
             foreach ( SectionNode? section in elem.PhysicalSections.ToList().Reverse<SectionNode>() )
             {
-                writer.WriteLine( $"{section.Item.Tube.DimensionX.Value,9:F5} {section.Item.Tube.Thickness.Value,13:F5} {section.ExposedLength.Value,16:F5} {section.Length.Value,12:F5}" );
+                writer.WriteLine( string.Create( CultureInfo.InvariantCulture, $"{section.Item.Tube.DimensionX.Value,9:F5} {section.Item.Tube.Thickness.Value,13:F5} {section.ExposedLength.Value,16:F5} {section.Length.Value,12:F5}" ) );
             }
         }
 
@@ -234,8 +235,8 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
                                 t.Material.YieldStrength >= materialYieldStrength );
 
                 // The fallback drops the thickness and material-name tests and prefers the
-                // thickest of the widest tubes. If this also finds nothing, First() throws
-                // InvalidOperationException.
+                // thickest of the widest tubes. If this also finds nothing, the load stops with a
+                // SerializationException naming the tube.
                 if ( !tubesInFile.Any() )
                 {
                     // they didn't match.
@@ -244,9 +245,9 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
                         .Where( t => t.DimensionX <= sectionDia && t.Material.YieldStrength >= materialYieldStrength );
                 }
 
-                Tube tube = tubesInFile.First();
+                Tube? tube = tubesInFile.FirstOrDefault();
 
-                List<Tube> equivalentTubes = new() { tube };
+                List<Tube> equivalentTubes = tube is null ? new() : new() { tube };
                 if ( equivalentTubes.Count == 0 )
                 {
                     throw new SerializationException( $"Could not find any equivalent tubes with the properties" +
@@ -370,9 +371,9 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
                                 .Where( t => t.DimensionX <= diameter && t.Material.YieldStrength >= materialYieldStrength );
                         }
 
-                        Tube tube = tubesInFile.First();
+                        Tube? tube = tubesInFile.FirstOrDefault();
 
-                        List<Tube> equivalentTubes = new() { tube };
+                        List<Tube> equivalentTubes = tube is null ? new() : new() { tube };
                         if ( equivalentTubes.Count == 0 )
                         {
                             throw new SerializationException( $"Could not find any equivalent tubes with the properties" +
