@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using FenneMex.Models;
 
@@ -44,7 +45,7 @@ internal sealed class AOFileStrategy : FileStrategyBase, ISaveStrategy
             : antenna.Name);
 
         tw.WriteLine("Free Space");
-        tw.WriteLine(drivenElement);
+        tw.WriteLine(drivenElement.ToString(CultureInfo.InvariantCulture));
         tw.WriteLine($"{totalWireSegments} 6061-T6 wires, {measurementSystem}");
 
         foreach (var element in antenna.Boom.Elements)
@@ -81,6 +82,8 @@ internal sealed class AOFileStrategy : FileStrategyBase, ISaveStrategy
     {
         var buffer = new StringBuilder();
         var center = element.Location;
+        // Lengths go out in the unit the header names, with a decimal point whatever the culture.
+        var unit = MeasurementSystem.Equals(Enumerations.MeasurementSystem.English) ? UnitsNet.Units.LengthUnit.Inch : UnitsNet.Units.LengthUnit.Millimeter;
 
         foreach (var node in element.Sections.MechanicalSections)
         {
@@ -89,17 +92,17 @@ internal sealed class AOFileStrategy : FileStrategyBase, ISaveStrategy
             if (node.Item.Interval.Start.CompareTo(UnitsNet.Length.Zero) == 0)
             {
                 // Centered segment from 0 inches to length X1.
-                buffer.AppendLine(
-                    $"1   {center.Value} -{node.Item.Interval.End.Value} 0   {center.Value} {node.Item.Interval.End.Value} 0    {node.Item.Tube.DimensionX.Value}");
+                buffer.AppendLine(string.Create(CultureInfo.InvariantCulture,
+                    $"1   {center.As(unit)} -{node.Item.Interval.End.As(unit)} 0   {center.As(unit)} {node.Item.Interval.End.As(unit)} 0    {node.Item.Tube.DimensionX.As(unit)}"));
             }
             else
             {
                 // Normal forward segment.
-                buffer.AppendLine($"1   {center.Value} {node.Item.Interval.Start.Value} 0   {center.Value} {node.Item.Interval.End.Value} 0    {node.Item.Tube.DimensionX.Value}");
+                buffer.AppendLine(string.Create(CultureInfo.InvariantCulture, $"1   {center.As(unit)} {node.Item.Interval.Start.As(unit)} 0   {center.As(unit)} {node.Item.Interval.End.As(unit)} 0    {node.Item.Tube.DimensionX.As(unit)}"));
 
                 // Mirrored backward segment.
-                buffer.Insert(0,
-                    $"1   {center.Value} -{node.Item.Interval.End.Value} 0   {center.Value} -{node.Item.Interval.Start.Value} 0    {node.Item.Tube.DimensionX.Value}{Environment.NewLine}");
+                buffer.Insert(0, string.Create(CultureInfo.InvariantCulture,
+                    $"1   {center.As(unit)} -{node.Item.Interval.End.As(unit)} 0   {center.As(unit)} -{node.Item.Interval.Start.As(unit)} 0    {node.Item.Tube.DimensionX.As(unit)}{Environment.NewLine}"));
             }
         }
 

@@ -19,6 +19,8 @@ internal sealed class YOFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         // The unit word written here is what the loader later matches after the comma to pick
         // metric or English.
         var v = MeasurementSystem.Equals(Enumerations.MeasurementSystem.English) ? "inches" : "millimeters";
+        // Lengths are written in the unit that word names.
+        var unit = MeasurementSystem.Equals(Enumerations.MeasurementSystem.English) ? UnitsNet.Units.LengthUnit.Inch : UnitsNet.Units.LengthUnit.Millimeter;
 
         using TextWriter writer = new StreamWriter(filePath);
         // An unnamed antenna falls back to the lower-cased file name so the first line is never
@@ -30,12 +32,12 @@ internal sealed class YOFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
 
         // One line of the tube sizes the elements use, widest first as they telescope from the
         // boom centre outwards; the loader reads one column per size.
-        double[] tubingSizes = [.. antenna.Boom.Elements.SelectMany(x => x.MechanicalSections).Select(x => x.Item.Tube.DimensionX.Value).Distinct().OrderDescending()];
+        double[] tubingSizes = [.. antenna.Boom.Elements.SelectMany(x => x.MechanicalSections).Select(x => x.Item.Tube.DimensionX.As(unit)).Distinct().OrderDescending()];
         writer.WriteLine($"         {string.Join("   ", tubingSizes.Select(x => x.ToString("F4", CultureInfo.InvariantCulture)))}");
 
         foreach (Element element in antenna.Boom.Elements)
         {
-            writer.Write(OutputElement(element, tubingSizes));
+            writer.Write(OutputElement(element, tubingSizes, unit));
         }
         OutputNotes(antenna, writer);
 
@@ -50,13 +52,13 @@ internal sealed class YOFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         writer.WriteLine($"{string.Join(" ", resonantFrequencies)} MHz");
     }
 
-    private string OutputElement(Element element, double[] tubingSizes)
+    private string OutputElement(Element element, double[] tubingSizes, UnitsNet.Units.LengthUnit unit)
     {
         StringBuilder result = new();
 
         // The location, then per tube size the length of that size in the element (0 where it
         // has none), which the loader lays end to end from the boom centre.
-        result.AppendLine($"{element.Location.Value.ToString("F3", CultureInfo.InvariantCulture)}   {string.Join("   ", tubingSizes.Select(size => element.Sections.MechanicalSections.Where(x => x.Item.Tube.DimensionX.Value == size).Sum(x => x.Length.Value).ToString("F3", CultureInfo.InvariantCulture)).ToArray())}");
+        result.AppendLine($"{element.Location.As(unit).ToString("F3", CultureInfo.InvariantCulture)}   {string.Join("   ", tubingSizes.Select(size => element.Sections.MechanicalSections.Where(x => x.Item.Tube.DimensionX.As(unit) == size).Sum(x => x.Length.As(unit)).ToString("F3", CultureInfo.InvariantCulture)).ToArray())}");
         return result.ToString();
     }
 
@@ -120,8 +122,9 @@ internal sealed class YOFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
 
             #endregion Create Boom
 
-            // Notes are taken from the name line, so any note lines in the file are not read back.
-            var notes = fileContents[0];
+            // Notes are the "' " lines after the element rows, as Save writes them; a file without
+            // any takes its name line as notes.
+            var notes = string.Join(Environment.NewLine, fileContents.Skip(freqLine + 1 + numElements).Where(line => line.StartsWith("' ")).Select(line => line[2..]).DefaultIfEmpty(fileContents[0]));
 
             antennaResult.WithNotes(notes);
         }
