@@ -159,6 +159,24 @@ public partial class AntennaFileTests : IDisposable
         Assert.Equal(60, antenna.Boom.MountPoint.Inches, 6);
     }
 
+    [Fact]
+    public async Task LegacySectionLinesJoinOnlyWhenTheirFieldsMatch()
+    {
+        using var service = NewService();
+        // A 0.5 in tube of 0.05 in wall beside the catalogue's 0.058 in, added as the Add Tube dialog does.
+        service.AddTube(TubeFactory.Create(Shape.Round, service.Materials.First(m => m.Name == "6061-T6"), Length.FromInches(0.5), Length.FromInches(0.5), Length.FromInches(0.05)), Services.Files.MissingTubeAction.AddNewTube);
+        string path = Path.Combine(folder, "joined.stm");
+        File.WriteAllText(path, "Joined\n2\nEnglish\n\"Reflector\", 2 3 0\n0.5 0.058 16 18\n0.5 0.058 10 10\n0.625 0.058 24 24\n"
+            + "\"Director\", 30 3 0\n0.5 0.05 12 12 35000 0.0975\n0.5 0.058 16 16 35000 0.0975\n0.625 0.058 24 24 35000 0.0975\n");
+
+        Antenna antenna = await service.LoadAsync(path);
+
+        // Lines of one tube without the optional fields join, their lengths summed; a 0.05 in wall
+        // stays apart from a 0.058 in one.
+        Assert.Equal([(0.625, 0, 24, "6061-T6"), (0.5, 22, 50, "6061-T6")], Sections(antenna.Boom.Elements[0].PhysicalSections));
+        Assert.Equal([0.058, 0.058, 0.05], antenna.Boom.Elements[1].PhysicalSections.Select(s => s.Item.Tube.Thickness.Inches));
+    }
+
     [Theory]
     [InlineData("design.ys2", 60, 35)]
     [InlineData("design-legacy.stm", 70.5, 30)]
@@ -267,6 +285,35 @@ public partial class AntennaFileTests : IDisposable
         Assert.Equal([(0.625, 0, 24, "6061-T6"), (0.5, 24, 42, "6061-T6")], Sections(imported.Boom.Elements[0].PhysicalSections));
         Assert.Equal([(0.625, 0, 24, "6061-T6"), (0.5, 24, 40, "6061-T6")], Sections(imported.Boom.Elements[1].PhysicalSections));
         Assert.Equal([(0.75, 0, 12, "6061-T6"), (0.625, 12, 34, "6061-T6"), (0.5, 34, 38, "6061-T6")], Sections(imported.Boom.Elements[2].PhysicalSections));
+        Assert.Equal("Format 2.1 test design", imported.Notes);
+    }
+
+    [Fact]
+    public void ExportsWriteDecimalPointsUnderACommaCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using var service = NewService();
+            Antenna antenna = service.Load(Data("design.ys2"));
+            string ys2 = Path.Combine(folder, "exported.ys2");
+            string ant = Path.Combine(folder, "exported.ant");
+
+            // As DataService.Save does once licensed.
+            new Services.Files.YSFileStrategy(service).Save(ys2, antenna);
+            new Services.Files.AOFileStrategy(service).Save(ant, antenna);
+            Antenna imported = service.Load(ys2);
+
+            Assert.Equal(60, imported.Boom.MountPoint.Inches, 6);
+            Assert.Equal(Sections(antenna.Boom.PhysicalSections), Sections(imported.Boom.PhysicalSections));
+            Assert.Equal(Sections(antenna.Boom.Elements[2].PhysicalSections), Sections(imported.Boom.Elements[2].PhysicalSections));
+            Assert.Contains("1   80 -12 0   80 12 0    0.75", File.ReadAllLines(ant));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
