@@ -167,6 +167,24 @@ public class BoomTests
         Assert.Equal(design.Boom.StressCombined, design.Antenna.StressCombined);
     }
 
+    /// <summary>
+    /// A 7075-T6 sleeve (10.4e6 psi) the whole length of the 2 in boom, mounted at its end: one
+    /// 120 in cantilever under both tubes' weight, w·L⁴/8EI, each tube adding its own E·I.
+    /// </summary>
+    [Fact]
+    public void ASleeveOfAnotherAlloyAddsItsOwnStiffness()
+    {
+        using var design = new CalculationDesign();
+        SectionNode head = design.Boom.PhysicalSections.Single();
+        design.Edit(head, 2, 0, 120);
+        design.Boom.WithInsertNewSection(head.Item);
+        design.Edit(design.Boom.PhysicalSections.ElementAt(1), 1.5, 0, 120);
+
+        double weight = HandWorked.Weight(2, 0.125, 120) + 0.101 * HandWorked.Area(1.5, 0.125) * 120 * HandWorked.G;
+        double stiffness = 1e7 * HandWorked.Inertia(2, 0.125) + 1.04e7 * HandWorked.Inertia(1.5, 0.125);
+        Assert.Equal(weight / 120 * Math.Pow(120, 4) / (8 * stiffness), design.Boom.Sections.Sag.Inches, 8);
+    }
+
     [Fact]
     public void MountingAtTheCentreOfGravityBalancesTheWeights()
     {

@@ -560,12 +560,12 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
         foreach (var tube in componentTubes)
         {
             // The modular ratio transforms each tube into the base material. Each term works out
-            // to E_i²/E_0 · I_i, so a tube of the base material contributes exactly E·I. For
-            // example, E_0 = 10e6 psi, a tube with E = 30e6 psi and I = 2 in⁴ contributes 30e6 · 2
-            // · 3 = 1.8e8.
+            // to E_0 · E_i/E_0 · I_i = E_i · I_i, so every tube contributes its own E·I. For
+            // example, E_0 = 10e6 psi, a tube with E = 30e6 psi and I = 2 in⁴ contributes 10e6 · 3
+            // · 2 = 6e7.
             var modularRatio = tube.Material.ModulusOfElasticity.PoundsForcePerSquareInch / baseEPsi;
             var transformedMoment = momentSelector(tube) * modularRatio;
-            transformedEI += tube.Material.ModulusOfElasticity.PoundsForcePerSquareInch * transformedMoment;
+            transformedEI += baseEPsi * transformedMoment;
         }
         return transformedEI;
     }
