@@ -168,6 +168,23 @@ public class BoomTests
     }
 
     /// <summary>
+    /// An element 100 in along the telescoped boom weighs on the inner tube's mechanical section,
+    /// [72, 132), 28 in from that section's start: P·a²(3L − a)/6EI at its end.
+    /// </summary>
+    [Fact]
+    public void AnElementOnTheInnerTubeBendsItFromThatTubesStart()
+    {
+        using var design = CalculationDesign.Telescoped();
+        design.Edit(design.Element.PhysicalSections.Single(), 0.5, 0, 36);
+        design.Boom.WithElementLocation(design.Element, Length.FromInches(100));
+
+        Section inner = design.Boom.MechanicalSectionsDirector.ElementAt(1).Item;
+        double element = HandWorked.Weight(0.5, 0.058, 72);
+        Assert.Equal(element * 28 * 28 * (3 * 60 - 28) / (6 * 1e7 * HandWorked.Inertia(1.75, 0.125)),
+            inner.VerticalDeflectionFromIntermediatePointLoad(design.Antenna.CalculationPrerequisites, design.Boom.DirectorSupport).Inches, 8);
+    }
+
+    /// <summary>
     /// A 7075-T6 sleeve (10.4e6 psi) the whole length of the 2 in boom, mounted at its end: one
     /// 120 in cantilever under both tubes' weight, w·L⁴/8EI, each tube adding its own E·I.
     /// </summary>

@@ -968,9 +968,9 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
         {
             return Length.FromInches(0);
         }
-        // The initial value is the end coordinate, not a length. It is replaced only when atPoint
-        // falls in the interval or on its end.
-        var remainingArmLength = Interval.End;
+        // The initial value is the full section length. It is replaced only when atPoint falls in
+        // the interval or on its end.
+        var remainingArmLength = Interval.Length;
         // If this section contains the support, only calculate moment on the
         // remainder of this section, beyond the support
         if (Interval.Contains(atPoint) || Interval.End.CompareTo(atPoint) == 0)
@@ -1021,18 +1021,18 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
         var relativePoint = atPoint - Interval.Start;
         double totalDeflectionFromIntermediatePointLoads = 0;
         // This uses the two-sided point-load formula. Before the load it is P·x²/(6EI)·(3a − x),
-        // and beyond it P·a²/(6EI)·(3x − a). Load locations are used as absolute positions while x
-        // is relative to the section start.
+        // and beyond it P·a²/(6EI)·(3x − a). Both the load position a and x are measured from the
+        // section start.
         foreach (var value in from intermediateLoad in PointLoads.Where(intermediateLoad => Interval.Contains(intermediateLoad.Location) || Interval.End.CompareTo(intermediateLoad.Location) == 0)
                               select new
                               { SectionPointLoad = intermediateLoad,
-                                  calculationResult = relativePoint.Inches <= intermediateLoad.Location.Inches
+                                  calculationResult = relativePoint.Inches <= (intermediateLoad.Location - Interval.Start).Inches
                                   ? intermediateLoad.Weight.PoundsForce
                                   * Math.Pow(relativePoint.Inches, 2) / (6
-                                      * EIy) * (3 * intermediateLoad.Location.Inches - relativePoint.Inches)
+                                      * EIy) * (3 * (intermediateLoad.Location - Interval.Start).Inches - relativePoint.Inches)
                                   : intermediateLoad.Weight.PoundsForce
-                                  * Math.Pow(intermediateLoad.Location.Inches, 2) / (6
-                                      * EIy) * (3 * relativePoint.Inches - intermediateLoad.Location.Inches) })
+                                  * Math.Pow((intermediateLoad.Location - Interval.Start).Inches, 2) / (6
+                                      * EIy) * (3 * relativePoint.Inches - (intermediateLoad.Location - Interval.Start).Inches) })
         {
             totalDeflectionFromIntermediatePointLoads
             += double.IsNaN(value.calculationResult) || double.IsInfinity(value.calculationResult) ? 0 : value.calculationResult;
