@@ -1,3 +1,4 @@
+using FenneMex.Enumerations;
 using FenneMex.Models;
 using FenneMex.Services;
 
@@ -139,5 +140,20 @@ public class CalculationTests
         Assert.Equal(HandWorked.Wind(40, 2 + 2 * ice, 120), antenna.WindLoad().PoundsForce, 6);
         Assert.Equal(120, antenna.ExposedLength.Inches, 6);
         Assert.Equal(60, antenna.Radius.Inches, 6);
+    }
+
+    /// <summary>
+    /// A 120 in section of 2 in tube whose support lies 60 in along it: only the 60 in beyond the
+    /// support weighs on it, at 30 in, and the wind on that part is spread over that part.
+    /// </summary>
+    [Fact]
+    public void ASupportInsideASectionLoadsItOnlyBeyondTheSupport()
+    {
+        using var design = new CalculationDesign();
+        var section = new Section(design.Tube(2), new Interval(Length.Zero, Length.FromInches(120), IntervalType.Closed, IntervalType.Open));
+        var site = new CalculationPrerequisites().WithWindSpeed(Speed.FromMilesPerHour(40));
+
+        Assert.Equal(HandWorked.Weight(2, 0.125, 60) * 30, section.VerticalMoment(site, Length.FromInches(60)).PoundForceInches, 8);
+        Assert.Equal(HandWorked.Wind(40, 2, 1), section.DistributedWindLoad(site, Length.FromInches(60)).PoundsForcePerInch, 8);
     }
 }

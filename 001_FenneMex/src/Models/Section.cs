@@ -725,9 +725,9 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
         {
             armLength = Interval.SplitAt(support).Item2;
         }
-        // The full-section ice and tube weight is used even though the arm is trimmed at the
-        // support.
-        return (ConcentratedForce(calculationPrerequisites.IceThickness) * armLength.Length / 2.0).ToUnit(TorqueUnit.PoundForceInch);
+        // Only the ice and tube weight of the arm beyond the support is used, acting at the
+        // middle of that arm.
+        return (TotalWeightOfGivenLength(calculationPrerequisites.IceThickness, armLength.Length) * armLength.Length / 2.0).ToUnit(TorqueUnit.PoundForceInch);
     }
 
     /// <summary>
@@ -857,8 +857,8 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
         {
             return Length.FromInches(0);
         }
-        // The wind line load is this section's wind load spread over the full section length, even
-        // when the load itself was trimmed at the support.
+        // The wind line load is this section's wind load spread over the length it acts on, the
+        // part beyond the support when the section contains it.
         var totalDeflection = DistributedWindLoad(calculationPrerequisites, support).PoundsForcePerInch
             * Math.Pow(relativePoint.Inches, 2) / denominator
                 * (6 * Math.Pow(remainingArmLength.Inches, 2)
@@ -1515,7 +1515,7 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
     internal ForcePerLength DistributedWindLoad(CalculationPrerequisites calculationPrerequisites, Length support)
     {
         ArgumentNullException.ThrowIfNull(calculationPrerequisites);
-        return WindLoad(calculationPrerequisites, support) / Length;
+        return WindLoad(calculationPrerequisites, support) / (Interval.Contains(support) ? Interval.End - support : Length);
     }
 
     private void IntervalPropertyChangedEventHandler(object? sender, PropertyChangedEventArgs e)
