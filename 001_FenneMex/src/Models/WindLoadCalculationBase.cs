@@ -99,8 +99,8 @@ public abstract class WindLoadCalculationBase : IWindLoadCalculation
       // one speed.
       Pressure maximumFailureStress = sectionNode.StressCombined(calculationPrerequisiteTemp, support);
 
-      // If stress is zero, then this isn't in our line of attack where wind is concerned, so return zero speed
-      if (maximumFailureStress.CompareTo(Pressure.Zero) == 0) return Speed.FromMilesPerHour(0);
+      // If stress is zero, then this isn't in our line of attack where wind is concerned, so return max speed, which the caller's minimum passes over
+      if (maximumFailureStress.CompareTo(Pressure.Zero) == 0) return maxSpeed;
 
       // criteria is stress is over tubing giving out.  Then we know that we are close, but need a smaller increment
       // to lower our stress.  Setback by restructuring
@@ -134,8 +134,8 @@ public abstract class WindLoadCalculationBase : IWindLoadCalculation
                                                     searchingSpeed,
                                                     newLastIncrementSpeed);
       }
-      // The result comes from deeper recursion. It is zero only if some deeper call found zero
-      // stress or fell under minSpeed.
+      // The result comes from deeper recursion. It is zero only if some deeper call fell under
+      // minSpeed.
       return calculatedMaxWindSpeed;
    }
 
