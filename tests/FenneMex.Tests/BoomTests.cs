@@ -202,6 +202,26 @@ public class BoomTests
         Assert.Equal(weight / 120 * Math.Pow(120, 4) / (8 * stiffness), design.Boom.Sections.Sag.Inches, 8);
     }
 
+    /// <summary>
+    /// A 60 in boom of 3 in wide, 1.5 in high rectangular tube, mounted at its end: its weight
+    /// bends it about the wide axis, Ix = (3·1.5³ − 2.75·1.25³)/12, with the top fibre 0.75 in
+    /// out; the wind on its 1.5 in face (Cd 2.0) about the upright axis, Iy = (1.5·3³ −
+    /// 1.25·2.75³)/12, with the side fibre 1.5 in out.
+    /// </summary>
+    [Fact]
+    public void ARectangularBoomIsStressedAtTheFibreOfEachBendingAxis()
+    {
+        using var design = new CalculationDesign();
+        design.Edit(design.Boom.PhysicalSections.Single(), 3, 0, 60);
+        design.Antenna.WithWindSpeed(Speed.FromMilesPerHour(40));
+
+        double weightMoment = HandWorked.Density * (3 * 1.5 - 2.75 * 1.25) * 60 * HandWorked.G * 30;
+        double windMoment = 0.00256 * 40 * 40 * 1.5 * 60 / 144 * 2.0 * 30;
+        double vertical = weightMoment * 0.75 / ((3 * Math.Pow(1.5, 3) - 2.75 * Math.Pow(1.25, 3)) / 12);
+        double horizontal = windMoment * 1.5 / ((1.5 * Math.Pow(3, 3) - 1.25 * Math.Pow(2.75, 3)) / 12);
+        Assert.Equal(Math.Sqrt(vertical * vertical + horizontal * horizontal), design.Boom.StressCombined.PoundsForcePerSquareInch, 2);
+    }
+
     [Fact]
     public void MountingAtTheCentreOfGravityBalancesTheWeights()
     {

@@ -24,6 +24,7 @@ internal sealed class CalculationDesign : IDisposable
             X=1.75000 in;    Y=1.75000 in;    T=0.12500 in;    SHAPE=Round;
             X=0.50000 in;    Y=0.50000 in;    T=0.05800 in;    SHAPE=Round;
             X=0.37500 in;    Y=0.37500 in;    T=0.05800 in;    SHAPE=Round;
+            X=3.00000 in;    Y=1.50000 in;    T=0.12500 in;    SHAPE=Rectangle;
 
             [7075-T6][D=0.10100 lb/in³;    YS=73000 psi;    M=10400000 psi;]
             X=1.50000 in;    Y=1.50000 in;    T=0.12500 in;    SHAPE=Round;

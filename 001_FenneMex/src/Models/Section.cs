@@ -636,7 +636,7 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
     /// <returns></returns>
     public Pressure StressVertical(Torque moment)
     {
-        return Stress(moment, Cx, Ix);
+        return Stress(moment, Cy, Ix);
     }
 
     /// <summary>
@@ -646,7 +646,7 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
     /// <returns></returns>
     public Pressure StressHorizontal(Torque moment)
     {
-        return Stress(moment, Cy, Iy);
+        return Stress(moment, Cx, Iy);
     }
 
     private Pressure Stress(Torque moment, Length c, AreaMomentOfInertia I)
