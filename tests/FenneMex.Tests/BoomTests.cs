@@ -185,6 +185,24 @@ public class BoomTests
     }
 
     /// <summary>
+    /// The element on the inner tube, 100 in out, weighs on the root of the telescoped boom by its
+    /// whole distance, once.
+    /// </summary>
+    [Fact]
+    public void AnElementOnTheInnerTubeWeighsOnTheRootByItsDistance()
+    {
+        using var design = CalculationDesign.Telescoped();
+        design.Edit(design.Element.PhysicalSections.Single(), 0.5, 0, 36);
+        design.Boom.WithElementLocation(design.Element, Length.FromInches(100));
+
+        // The outer tube at 36 in, the inner one's 12 in inside it at 66 in and the rest at 102 in.
+        double weightMoment = HandWorked.Weight(2, 0.125, 72) * 36 + HandWorked.Weight(1.75, 0.125, 12) * 66
+            + HandWorked.Weight(1.75, 0.125, 60) * 102 + HandWorked.Weight(0.5, 0.058, 72) * 100;
+        double windMoment = HandWorked.Wind(40, 2, 72) * 36 + HandWorked.Wind(40, 1.75, 60) * 102;
+        Assert.Equal(HandWorked.Stress(weightMoment, windMoment, 2, 0.125), design.Boom.StressCombined.PoundsForcePerSquareInch, 2);
+    }
+
+    /// <summary>
     /// A 7075-T6 sleeve (10.4e6 psi) the whole length of the 2 in boom, mounted at its end: one
     /// 120 in cantilever under both tubes' weight, w·L⁴/8EI, each tube adding its own E·I.
     /// </summary>

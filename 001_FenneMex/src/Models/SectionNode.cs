@@ -715,9 +715,11 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
     // Only the first child is followed, so the boom is treated as a single chain of sections.
     bendingMoment += (totalWeightOfBoom * Length).ToUnit(TorqueUnit.PoundForceInch);
     bendingMoment += child.BendingMomentVertical(calculationPrerequisites, support);
-    bendingMoment +=
-      child.Item.VerticalMomentFromIntermediatePointLoadsRight(
-        support);
+    // The child's moment takes the point loads beyond this section from the child's start; their
+    // weight acts at this section's end like the descendants' weight, over this section's Length.
+    bendingMoment += (Force.FromPoundsForce(SelectDescendants()
+      .Sum(s => s.Item.PointLoads.Where(p => p.Location > s.Item.Interval.Start && p.Location <= s.Item.Interval.End)
+        .Sum(p => p.Weight.PoundsForce))) * Length).ToUnit(TorqueUnit.PoundForceInch);
 
     return bendingMoment.ToUnit(TorqueUnit.PoundForceInch);
   }
@@ -1919,12 +1921,9 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
 
   private Torque MomentFromIntermediatePointLoads(Length support)
   {
-    return Item.VerticalMomentFromIntermediatePointLoadsLeft(support) +
-           Torque.FromPoundForceInches(SelectDescendants()
-             .Select(s => s.MomentFromIntermediatePointLoads(support)
-               .PoundForceInches)
-             .DefaultIfEmpty(0)
-             .Sum());
+    // Only this section's own point loads: those beyond it reach BendingMomentVertical through
+    // the child's bending moment.
+    return Item.VerticalMomentFromIntermediatePointLoadsLeft(support);
   }
 
   #region IDisposable Support
