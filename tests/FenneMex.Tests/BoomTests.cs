@@ -203,6 +203,25 @@ public class BoomTests
     }
 
     /// <summary>
+    /// A third tube, 0.5 in over [120, 180), from Insert on the inner row: the side's moments at
+    /// its root take each tube's own load at its middle, and the tubes beyond at its end.
+    /// </summary>
+    [Fact]
+    public void TheRootMomentsOfThreeTubesTakeEachTube()
+    {
+        using var design = CalculationDesign.Telescoped();
+        design.Boom.WithInsertNewSection(design.Boom.PhysicalSections.ElementAt(1).Item);
+        design.Edit(design.Boom.PhysicalSections.ElementAt(2), 0.5, 120, 180);
+        SectionsBase director = design.Boom.DirectorSections;
+
+        Assert.Equal([(0, 72, 2, 0), (72, 132, 1.75, 1), (132, 180, 0.5, 2)], Rows(director.MechanicalSections));
+        double weight = HandWorked.Weight(2, 0.125, 72) * 36 + HandWorked.Weight(1.75, 0.125, 60) * 102 + HandWorked.Weight(0.5, 0.058, 48) * 156;
+        double wind = HandWorked.Wind(40, 2, 72) * 36 + HandWorked.Wind(40, 1.75, 60) * 102 + HandWorked.Wind(40, 0.5, 48) * 156;
+        Assert.Equal(weight / 12, director.VerticalMoment(director.MechanicalSections).PoundForceFeet, 6);
+        Assert.Equal(wind / 12, director.HorizontalMoment(director.MechanicalSections).PoundForceFeet, 6);
+    }
+
+    /// <summary>
     /// A 7075-T6 sleeve (10.4e6 psi) the whole length of the 2 in boom, mounted at its end: one
     /// 120 in cantilever under both tubes' weight, w·L⁴/8EI, each tube adding its own E·I.
     /// </summary>

@@ -294,8 +294,8 @@ namespace FenneMex.Models
 				// The weight of everything above this node acts at the end of this node, so it is
 				// multiplied by this node's length to give a moment.
 				childWeight = Force.FromPoundsForce(sectionNode.SelectDescendants().Sum(s => s.Weight(CalculationPrerequisites.IceThickness).PoundsForce)) * sectionNode.Length;
-				// Only the immediate child's own moment is added, not its descendants' moments.
-				childTorque = child.Item.VerticalMoment(CalculationPrerequisites, Support);
+				// The child's moment is taken the same way, so the sections further up are added too.
+				childTorque = VerticalMoment(child);
 			}
 
 			return (torque + childWeight + childTorque).ToUnit(TorqueUnit.PoundForceFoot);
@@ -320,7 +320,7 @@ namespace FenneMex.Models
 				// Same pattern as VerticalMoment, with wind load of the upper sections in place of
 				// their weight.
 				childWeight = Force.FromPoundsForce(node.SelectDescendants().Sum(s => s.WindLoad(CalculationPrerequisites).PoundsForce)) * node.Length;
-				childTorque = child.Item.HorizontalMoment(CalculationPrerequisites, Support);
+				childTorque = HorizontalMoment(child);
 			}
 
 			return (torque + childWeight + childTorque).ToUnit(TorqueUnit.PoundForceFoot);
