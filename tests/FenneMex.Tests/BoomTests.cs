@@ -29,6 +29,16 @@ public class BoomTests
     }
 
     [Fact]
+    public void ADeepCopyOfTheInnerTubeHoldsOnlyItsOwnSubtree()
+    {
+        using var design = CalculationDesign.Telescoped();
+
+        SectionNode copy = SectionNode.DeepCopy(design.Boom.PhysicalSections.ElementAt(1));
+
+        Assert.Equal([(60, 132, 1.75, 0)], Rows(copy));
+    }
+
+    [Fact]
     public void DeletingTheHeadPromotesItsTubeAndPullsElementsIn()
     {
         using var design = CalculationDesign.Telescoped();

@@ -1901,7 +1901,7 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
   {
     var rootClone = source.Copy();
 
-    RecursivelyAddSections(source.HeadNode, rootClone.HeadNode);
+    RecursivelyAddSections(source, rootClone.HeadNode);
 
     return rootClone;
   }
