@@ -28,6 +28,22 @@ public class BoomTests
         Assert.Equal(HandWorked.Density * (HandWorked.Area(2, 0.125) + HandWorked.Area(1.75, 0.125)) * 72, design.Boom.Mass(Length.Zero).Pounds, 6);
     }
 
+    /// <summary>Insert on the head of a plain section set, as a boom side is, makes the copy its head.</summary>
+    [Fact]
+    public void InsertingOnTheHeadOfASectionSetMakesTheCopyItsHead()
+    {
+        using var design = new CalculationDesign();
+        using var sections = new Sections(new SectionNode(new Section()), design.Antenna.CalculationPrerequisites);
+        SectionNode head = sections.PhysicalSections;
+        design.Edit(head, 2, 0, 72);
+
+        sections.WithInsertNewSection(head.Item);
+
+        Assert.True(sections.PhysicalSections.IsRoot);
+        Assert.Same(head, sections.PhysicalSections.ElementAt(1));
+        Assert.Equal(2, sections.Count);
+    }
+
     [Fact]
     public void ADeepCopyOfTheInnerTubeHoldsOnlyItsOwnSubtree()
     {

@@ -157,6 +157,7 @@ namespace FenneMex.Models
             if (foundSection.IsRoot)
             {
                 newSection.AttachChild(HeadNode);
+                WithPhysicalSections(newSection);
             }
             else
             {
