@@ -54,6 +54,23 @@ public class BoomTests
         Assert.Equal([(60, 132, 1.75, 0)], Rows(copy));
     }
 
+    /// <summary>A head put in place, as a design file does, is listened to as the first one was.</summary>
+    [Fact]
+    public void ANewHeadIsListenedToOnce()
+    {
+        using var design = new CalculationDesign();
+        int rebuilds = 0;
+        design.Boom.DirectorSections.PropertyChanged += (_, _) => rebuilds++;
+        design.Edit(design.Boom.PhysicalSections.Single(), 2, 0, 72);
+        int first = rebuilds;
+
+        design.Boom.WithHeadSection(new SectionNode(new Section()));
+        rebuilds = 0;
+        design.Edit(design.Boom.PhysicalSections.Single(), 2, 0, 72);
+
+        Assert.Equal(first, rebuilds);
+    }
+
     [Fact]
     public void DeletingTheHeadPromotesItsTubeAndPullsElementsIn()
     {

@@ -458,6 +458,8 @@ public sealed class BoomSections : Sections, IPhysicalSections, IEquatable<BoomS
 
 		if (HeadNode?.Root is not null)
 		{
+			// The base has already added it through WithPhysicalSections.
+			HeadNode.Root.PropertyChanged -= BoomSectionNodePropertyChangedHandler;
 			HeadNode.Root.PropertyChanged += BoomSectionNodePropertyChangedHandler;
 		}
 

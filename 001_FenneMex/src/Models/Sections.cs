@@ -270,7 +270,11 @@ namespace FenneMex.Models
 
             var newRoot = PhysicalSections?.Root;
             if (newRoot is not null)
+            {
+                // WithoutSection has already added it through WithPhysicalSections.
+                newRoot.PropertyChanged -= SectionNodePropertyChangedHandler;
                 newRoot.PropertyChanged += SectionNodePropertyChangedHandler;
+            }
 
             return this;
         }
