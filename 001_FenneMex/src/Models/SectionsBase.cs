@@ -133,7 +133,7 @@ namespace FenneMex.Models
 			{
 				PhysicalSections = newValue;
 
-				NotifyPropertyChanged(nameof(WithPhysicalSections));
+				NotifyPropertyChanged(nameof(PhysicalSections));
 			}
 
 			// Returns the same instance mutated in place, not a copy.
@@ -147,13 +147,14 @@ namespace FenneMex.Models
 		/// <returns>immutable instance of the section set.</returns>
 		public virtual SectionsBase WithSupport(Length newValue)
 		{
-			// Because the setter can reject the value, a notification may still fire even though
-			// Support did not change.
+			// Because the setter can reject the value, the notification fires only when Support
+			// did change.
 			if (newValue.CompareTo(Support) != 0)
 			{
 				Support = newValue;
 
-				NotifyPropertyChanged(nameof(WithSupport));
+				if (Support.CompareTo(newValue) == 0)
+					NotifyPropertyChanged(nameof(Support));
 			}
 
 			return this;
