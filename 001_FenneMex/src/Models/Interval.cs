@@ -157,20 +157,20 @@ namespace FenneMex.Models
 				return true;
 			}
 
-			bool b1 = Start.CompareTo(other.Start) <= 0;
-			bool b2 = End.CompareTo(other.End) >= 0;
+			bool startsAtOrBeforeOther = Start.CompareTo(other.Start) <= 0;
+			bool endsAtOrAfterOther = End.CompareTo(other.End) >= 0;
 
 			// Where an endpoint is shared, the bound types decide it. A closed bound here contains
 			// the other's bound; an open one contains only an open one.
 			if (Start.CompareTo(other.Start) == 0 || End.CompareTo(other.End) == 0)
 			{
-				bool b3 = (Start.CompareTo(other.Start) != 0) || (LowerBoundIntervalType == IntervalType.Closed) || ((LowerBoundIntervalType == other.LowerBoundIntervalType) && (LowerBoundIntervalType == IntervalType.Open));
-				bool b4 = (End.CompareTo(other.End) != 0) || (UpperBoundIntervalType == IntervalType.Closed) || ((UpperBoundIntervalType == other.UpperBoundIntervalType) && (UpperBoundIntervalType == IntervalType.Open));
+				bool lowerBoundContainsOther = (Start.CompareTo(other.Start) != 0) || (LowerBoundIntervalType == IntervalType.Closed) || ((LowerBoundIntervalType == other.LowerBoundIntervalType) && (LowerBoundIntervalType == IntervalType.Open));
+				bool upperBoundContainsOther = (End.CompareTo(other.End) != 0) || (UpperBoundIntervalType == IntervalType.Closed) || ((UpperBoundIntervalType == other.UpperBoundIntervalType) && (UpperBoundIntervalType == IntervalType.Open));
 
-				return (b1 && b2 && b3 && b4);
+				return (startsAtOrBeforeOther && endsAtOrAfterOther && lowerBoundContainsOther && upperBoundContainsOther);
 			}
 
-			return (b1 && b2);
+			return (startsAtOrBeforeOther && endsAtOrAfterOther);
 		}
 
 		/// <summary>
@@ -180,10 +180,10 @@ namespace FenneMex.Models
 		/// <returns></returns>
 		public bool Contains(Length val)
 		{
-			bool b1 = (LowerBoundIntervalType == IntervalType.Closed) ? (Start.CompareTo(val) <= 0) : Start.CompareTo(val) < 0;
-			bool b2 = (UpperBoundIntervalType == IntervalType.Closed) ? (End.CompareTo(val) >= 0) : End.CompareTo(val) > 0;
+			bool afterLowerBound = (LowerBoundIntervalType == IntervalType.Closed) ? (Start.CompareTo(val) <= 0) : Start.CompareTo(val) < 0;
+			bool beforeUpperBound = (UpperBoundIntervalType == IntervalType.Closed) ? (End.CompareTo(val) >= 0) : End.CompareTo(val) > 0;
 
-			return b1 && b2;
+			return afterLowerBound && beforeUpperBound;
 		}
 
 		public bool Overlaps(Interval other)
@@ -195,27 +195,27 @@ namespace FenneMex.Models
 
 			// Each end is compared against the opposite end of the other interval. This is the
 			// usual overlap test, adjusted only for this interval's bound types.
-			bool b1 = (LowerBoundIntervalType == IntervalType.Closed) ? (Start.CompareTo(other.End) <= 0) : Start.CompareTo(other.End) < 0;
-			bool b2 = (UpperBoundIntervalType == IntervalType.Closed) ? (End.CompareTo(other.Start) >= 0) : End.CompareTo(other.Start) > 0;
+			bool startNotAfterOtherEnd = (LowerBoundIntervalType == IntervalType.Closed) ? (Start.CompareTo(other.End) <= 0) : Start.CompareTo(other.End) < 0;
+			bool endNotBeforeOtherStart = (UpperBoundIntervalType == IntervalType.Closed) ? (End.CompareTo(other.Start) >= 0) : End.CompareTo(other.Start) > 0;
 
 			// When the intervals only share an endpoint, the bound types on both sides of the
 			// shared point decide the result. Example: [0,5] and [5,8] overlap, (0,5) and (5,8) do
 			// not, and [0,5) and [5,8] do not either.
 			if (!(Start.CompareTo(other.End) == 0 || End.CompareTo(other.Start) == 0))
 			{
-				return (b1 && b2);
+				return (startNotAfterOtherEnd && endNotBeforeOtherStart);
 			}
 
-			bool c1 = Start.CompareTo(other.End) == 0 && (LowerBoundIntervalType != other.UpperBoundIntervalType);
-			bool c2 = Start.CompareTo(other.End) == 0 && LowerBoundIntervalType.Equals(IntervalType.Open) && other.UpperBoundIntervalType.Equals(IntervalType.Open);
-			bool c3 = End.CompareTo(other.Start) == 0 && (UpperBoundIntervalType != other.LowerBoundIntervalType);
-			bool c4 = End.CompareTo(other.Start) == 0 && UpperBoundIntervalType.Equals(IntervalType.Open) && other.LowerBoundIntervalType.Equals(IntervalType.Open);
+			bool startMeetsWithMixedBounds = Start.CompareTo(other.End) == 0 && (LowerBoundIntervalType != other.UpperBoundIntervalType);
+			bool startMeetsWithBothOpen = Start.CompareTo(other.End) == 0 && LowerBoundIntervalType.Equals(IntervalType.Open) && other.UpperBoundIntervalType.Equals(IntervalType.Open);
+			bool endMeetsWithMixedBounds = End.CompareTo(other.Start) == 0 && (UpperBoundIntervalType != other.LowerBoundIntervalType);
+			bool endMeetsWithBothOpen = End.CompareTo(other.Start) == 0 && UpperBoundIntervalType.Equals(IntervalType.Open) && other.LowerBoundIntervalType.Equals(IntervalType.Open);
 
-			bool d1 = ((c1 == false) && (c2 == false));
-			bool d2 = ((c3 == false) && (c4 == false));
+			bool overlapsAtStart = ((startMeetsWithMixedBounds == false) && (startMeetsWithBothOpen == false));
+			bool overlapsAtEnd = ((endMeetsWithMixedBounds == false) && (endMeetsWithBothOpen == false));
 
 			// If both endpoint pairs are equal, only the Start/End pair is used.
-			return (Start.CompareTo(other.End) == 0 ? (d1) : (d2));
+			return (Start.CompareTo(other.End) == 0 ? (overlapsAtStart) : (overlapsAtEnd));
 		}
 
 		/// <summary>
@@ -632,8 +632,7 @@ namespace FenneMex.Models
 		{
 			if (other is Interval)
 			{
-				Interval item = other;
-				return this.Start.CompareTo(item.Start) == 0 && this.End.CompareTo(item.End) == 0 && LowerBoundIntervalType.Equals(item.LowerBoundIntervalType) && UpperBoundIntervalType.Equals(item.UpperBoundIntervalType);
+				return this.Start.CompareTo(other.Start) == 0 && this.End.CompareTo(other.End) == 0 && LowerBoundIntervalType.Equals(other.LowerBoundIntervalType) && UpperBoundIntervalType.Equals(other.UpperBoundIntervalType);
 			}
 			return false;
 		}

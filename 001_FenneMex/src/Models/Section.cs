@@ -718,16 +718,16 @@ public sealed class Section : YMBase, IEquatable<Section>, ISectionEntity, IDisp
         {
             return Torque.FromPoundForceInches(0);
         }
-        var armLength = Interval;
+        var effectiveInterval = Interval;
         // If this section contains the support, only calculate moment on the remainder of this section,
         // beyond the support
         if (Interval.Contains(support) || Interval.End.CompareTo(support) == 0)
         {
-            armLength = Interval.SplitAt(support).Item2;
+            effectiveInterval = Interval.SplitAt(support).Item2;
         }
         // Only the ice and tube weight of the arm beyond the support is used, acting at the
         // middle of that arm.
-        return (TotalWeightOfGivenLength(calculationPrerequisites.IceThickness, armLength.Length) * armLength.Length / 2.0).ToUnit(TorqueUnit.PoundForceInch);
+        return (TotalWeightOfGivenLength(calculationPrerequisites.IceThickness, effectiveInterval.Length) * effectiveInterval.Length / 2.0).ToUnit(TorqueUnit.PoundForceInch);
     }
 
     /// <summary>

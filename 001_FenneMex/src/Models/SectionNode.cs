@@ -631,7 +631,7 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
 
     if (intervalsContainingSupport.Any())
     {
-      var foundInterval =
+      var indexOfFoundInterval =
         mechanicalIntervals.IndexOf(intervalsContainingSupport.First());
 
       // Split the interval into parts around the support point
@@ -642,13 +642,13 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
       // The interval is removed before the pieces are inserted at the same index. The second piece
       // is inserted first so that it ends up after the first piece. Only the first interval that
       // contains the support is split.
-      mechanicalIntervals.RemoveAt(foundInterval);
+      mechanicalIntervals.RemoveAt(indexOfFoundInterval);
 
       if (splitIntervals.Item2.Length > Length.Zero)
-        mechanicalIntervals.Insert(foundInterval, splitIntervals.Item2);
+        mechanicalIntervals.Insert(indexOfFoundInterval, splitIntervals.Item2);
 
       if (splitIntervals.Item1.Length > Length.Zero)
-        mechanicalIntervals.Insert(foundInterval, splitIntervals.Item1);
+        mechanicalIntervals.Insert(indexOfFoundInterval, splitIntervals.Item1);
     }
   }
 
@@ -662,12 +662,10 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
 
     // Vertical and horizontal stresses combine as a root sum of squares. Example: 3000 and 4000
     // psi give 5000 psi. Abs only guards the square root, since the sum is never negative.
-    var stressCombined =
+    return
       Pressure.FromPoundsForcePerSquareInch(Math.Sqrt(
         Math.Abs(Math.Pow(vertical.PoundsForcePerSquareInch, 2) +
                  Math.Pow(horizontal.PoundsForcePerSquareInch, 2))));
-
-    return stressCombined;
   }
 
   public Pressure StressVertical(
@@ -1084,9 +1082,7 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
 
   public bool SpaceOccupied()
   {
-    var futureInterval = Item.Interval.CopyAsOpenInterval();
-
-    return SpaceAlreadyOccupied(futureInterval);
+    return SpaceAlreadyOccupied(Item.Interval.CopyAsOpenInterval());
   }
 
   public bool AnySectionStartsAtZero()
@@ -1179,8 +1175,7 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
 
   public SectionNode Copy()
   {
-    var clone = new SectionNode(Item.Copy());
-    return clone;
+    return new SectionNode(Item.Copy());
   }
 
   public SectionNode WithTube(Tube newValue)
@@ -1356,15 +1351,15 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
   {
     var originalSection = DeepCopy(section)
       .Simplify();
-    var headMechanicalInterval = new Section(
+    var headMechanicalSection = new Section(
       TubeFactory.Create(Shape.Round, Material.Empty,
         Length.FromInches(0), Length.FromInches(0),
         Length.FromInches(0)),
       new Interval(),
       originalSection.Item.PointLoads
     );
-    var initialInterval = headMechanicalInterval.Interval;
-    var headMechanicalNode = new SectionNode(headMechanicalInterval);
+    var initialInterval = headMechanicalSection.Interval;
+    var headMechanicalNode = new SectionNode(headMechanicalSection);
     var mechanicalIntervals =
       GetMechanicalIntervals(originalSection, support);
 
@@ -1514,16 +1509,16 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
     var mechanicalIntervals =
       GetMechanicalIntervals(originalSection, support);
 
-    var headMechanicalInterval = new Section(
+    var headMechanicalSection = new Section(
       TubeFactory.Create(Shape.Round, Material.Empty,
         Length.FromInches(0), Length.FromInches(0),
         Length.FromInches(0)),
       new Interval(),
       originalSection.Item.PointLoads, true
     );
-    var initialInterval = headMechanicalInterval.Interval;
+    var initialInterval = headMechanicalSection.Interval;
     var previousInterval = initialInterval.Copy();
-    var headMechanicalNode = new SectionNode(headMechanicalInterval);
+    var headMechanicalNode = new SectionNode(headMechanicalSection);
 
     // Without an interval starting at zero, there is no base to build from and the placeholder
     // head is returned.
@@ -1696,7 +1691,7 @@ public class SectionNode : MutableEntityTreeNode<SectionNode, Guid, Section>, IN
     ArgumentNullException.ThrowIfNull(calculationPrerequisites,
       nameof(calculationPrerequisites));
 
-    var windLoadCalculation = (IWindLoadCalculation)WindLoadCalculationFactory
+    var windLoadCalculation = WindLoadCalculationFactory
       .Create(calculationPrerequisites.WindLoadSpecification);
 
     return windLoadCalculation.WindLoad(Item, calculationPrerequisites);

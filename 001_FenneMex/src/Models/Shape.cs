@@ -31,7 +31,7 @@ namespace FenneMex.Models
 
         public static bool operator !=([AllowNull] Shape left, [AllowNull] Shape right) => !(left == right);
 
-        public override bool Equals([AllowNull] object other) => other is Shape a && Equals(a);
+        public override bool Equals([AllowNull] object other) => other is Shape shape && Equals(shape);
 
         /// <summary>
         /// Both Name and Value must match. The hash uses only Name, which stays consistent with
