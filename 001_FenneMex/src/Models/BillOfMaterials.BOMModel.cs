@@ -47,13 +47,13 @@ public partial class BillOfMaterials
             // Inner list is the total length of all cuts that fit in a single unit of the inventory length (e.g. LargeBoom1 400+ 350 = 750)
             var ffdsToSort = rawLineItems.Where(t => t.RequiredLength <= t.UnitCost.UnitLength);
 
-            var anonMethod = from item in ffdsToSort
+            var newDescriptionBins = from item in ffdsToSort
                 where !intermediateResults.ContainsKey(item.Description)
                 select new { item, outerList = new List<List<LineItem>>() };
 
-            foreach (var a in anonMethod)
+            foreach (var entry in newDescriptionBins)
             {
-                intermediateResults.Add(a.item.Description, a.outerList);
+                intermediateResults.Add(entry.item.Description, entry.outerList);
             }
 
             // Employ first fit principle

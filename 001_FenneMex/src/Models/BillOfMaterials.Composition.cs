@@ -184,8 +184,8 @@ public partial class BillOfMaterials
                                 // block; it is skipped when nothing remains or the cuts overrun
                                 // the stock.
                                 var remainingLength = item.UnitCost.UnitLength.Inches - item.Cuts.Sum(x => x.Inches);
-                                Length lengthPercentage = item.UnitCost.UnitLength.ToUnit(LengthUnit.Inch);
-                                var percentage = remainingLength / lengthPercentage.Value;
+                                Length unitLengthInInches = item.UnitCost.UnitLength.ToUnit(LengthUnit.Inch);
+                                var percentage = remainingLength / unitLengthInInches.Value;
                                 if (percentage > 0)
                                 {
                                     row.RelativeItem((float)percentage)

@@ -100,13 +100,12 @@ namespace FenneMex.Models
         {
             if (other is not null)
             {
-                CalculationPrerequisites richObject = other;
                 // CompareTo compares quantities across units, so 1 ft and 12 in count as equal
                 // here.
-                return Height.CompareTo(richObject.Height) == 0 &&
-                    IceThickness.CompareTo(richObject.IceThickness) == 0 &&
-                    WindSpeed.CompareTo(richObject.WindSpeed) == 0 &&
-                    WindLoadSpecification == richObject.WindLoadSpecification;
+                return Height.CompareTo(other.Height) == 0 &&
+                    IceThickness.CompareTo(other.IceThickness) == 0 &&
+                    WindSpeed.CompareTo(other.WindSpeed) == 0 &&
+                    WindLoadSpecification == other.WindLoadSpecification;
             }
             return false;
         }

@@ -18,9 +18,9 @@ namespace FenneMex.Models
             // Below the 33 ft reference height Kz is held at 1.0.
             if ((height.Feet) < 33.0) return MinKz;
             // At 66 ft this gives 2^(1/3.5), about 1.22, and the result is capped at MaxKz.
-            double CompleteResult = Math.Pow((height.Feet) / 33.0, (1.0 / 3.5));
-            if (CompleteResult > MaxKz) return MaxKz;
-            return CompleteResult;
+            double kz = Math.Pow((height.Feet) / 33.0, (1.0 / 3.5));
+            if (kz > MaxKz) return MaxKz;
+            return kz;
         }
 
         private static double Gh(Length height)

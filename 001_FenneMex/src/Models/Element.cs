@@ -255,11 +255,10 @@ namespace FenneMex.Models
         {
             if (other is not null)
             {
-                Element richObject = other;
                 // IsDrivenElement takes no part in equality or in the hash code.
-                return Name.Equals(richObject.Name, StringComparison.CurrentCulture) &&
-                    Location.CompareTo(richObject.Location) == 0 &&
-                    Sections.Equals(richObject.Sections);
+                return Name.Equals(other.Name, StringComparison.CurrentCulture) &&
+                    Location.CompareTo(other.Location) == 0 &&
+                    Sections.Equals(other.Sections);
             }
             return false;
         }

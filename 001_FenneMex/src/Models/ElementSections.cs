@@ -122,11 +122,10 @@ namespace FenneMex.Models
         {
             if (other is not null)
             {
-                ElementSections richObject = other;
                 return
-                    HeadNode.Equals(richObject.HeadNode) &&
-                    CalculationPrerequisites.Equals(richObject.CalculationPrerequisites) &&
-                    Support.CompareTo(richObject.Support) == 0;
+                    HeadNode.Equals(other.HeadNode) &&
+                    CalculationPrerequisites.Equals(other.CalculationPrerequisites) &&
+                    Support.CompareTo(other.Support) == 0;
             }
             return false;
         }

@@ -183,12 +183,11 @@ namespace FenneMex.Models
 		{
 			if (other is Material)
 			{
-				Material item = other;
 				// Quantities are compared by value across units, not by stored representation.
-				return Name.Equals(item.Name, StringComparison.CurrentCulture) &&
-									   Density.CompareTo(item.Density) == 0 &&
-									   ModulusOfElasticity.CompareTo(item.ModulusOfElasticity) == 0 &&
-									   YieldStrength.CompareTo(item.YieldStrength) == 0;
+				return Name.Equals(other.Name, StringComparison.CurrentCulture) &&
+									   Density.CompareTo(other.Density) == 0 &&
+									   ModulusOfElasticity.CompareTo(other.ModulusOfElasticity) == 0 &&
+									   YieldStrength.CompareTo(other.YieldStrength) == 0;
 			}
 
 			return false;

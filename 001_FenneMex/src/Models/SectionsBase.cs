@@ -342,11 +342,9 @@ namespace FenneMex.Models
 		{
 			if (other != null)
 			{
-				var varCalcSet = other;
-
 				// Equality covers the root node and the prerequisites; support is not compared, so
 				// two sets differing only in support are equal.
-				return HeadNode.Equals(varCalcSet.HeadNode) && CalculationPrerequisites.Equals(varCalcSet.CalculationPrerequisites);
+				return HeadNode.Equals(other.HeadNode) && CalculationPrerequisites.Equals(other.CalculationPrerequisites);
 			}
 
 			return false;

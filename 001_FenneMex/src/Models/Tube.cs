@@ -192,15 +192,15 @@ namespace FenneMex.Models {
             // A part with an existing non-empty Sku is updated in place with the new cost, notes and
             // link. Otherwise the new part is added unless an equal one is already in the list.
             if (hasNonEmptySku.Contains(true) && !selectSku.First().Equals(Part.Empty)) {
-                IEnumerable<Part> part = parts.Where(part => part.Sku == newValue.Sku);
-                if (!part.First().CostPerUnit.Equals(newValue.CostPerUnit)) {
-                    _ = part.First().WithCostPerUnit(newValue.CostPerUnit);
+                IEnumerable<Part> matchingParts = parts.Where(part => part.Sku == newValue.Sku);
+                if (!matchingParts.First().CostPerUnit.Equals(newValue.CostPerUnit)) {
+                    _ = matchingParts.First().WithCostPerUnit(newValue.CostPerUnit);
                 }
-                if (!part.First().Notes.Equals(newValue.Notes)) {
-                    _ = part.First().WithNotes(newValue.Notes);
+                if (!matchingParts.First().Notes.Equals(newValue.Notes)) {
+                    _ = matchingParts.First().WithNotes(newValue.Notes);
                 }
-                if (!part.First().PartDetailURL.Equals(newValue.PartDetailURL)) {
-                    _ = part.First().WithPartURL(newValue.PartDetailURL);
+                if (!matchingParts.First().PartDetailURL.Equals(newValue.PartDetailURL)) {
+                    _ = matchingParts.First().WithPartURL(newValue.PartDetailURL);
                 }
             }
             else {
@@ -251,13 +251,12 @@ namespace FenneMex.Models {
         /// </summary>
         public bool Equals(Tube? other) {
             if (other is not null) {
-                Tube tube = other;
                 return
-                    Material.Equals(tube.Material) &&
-                        Thickness.CompareTo(tube.Thickness) == 0 &&
-                        DimensionX.CompareTo(tube.DimensionX) == 0 &&
-                        DimensionY.CompareTo(tube.DimensionY) == 0 &&
-                        Shape.Equals(tube.Shape);
+                    Material.Equals(other.Material) &&
+                        Thickness.CompareTo(other.Thickness) == 0 &&
+                        DimensionX.CompareTo(other.DimensionX) == 0 &&
+                        DimensionY.CompareTo(other.DimensionY) == 0 &&
+                        Shape.Equals(other.Shape);
             }
 
             return false;

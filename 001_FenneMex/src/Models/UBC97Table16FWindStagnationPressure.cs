@@ -10,10 +10,10 @@ namespace FenneMex.Models {
     /// </summary>
     public readonly struct UBC97Table16FWindStagnationPressure : IEquatable<UBC97Table16FWindStagnationPressure> {
 
-        public UBC97Table16FWindStagnationPressure(Speed from, Speed to, Pressure cs) {
+        public UBC97Table16FWindStagnationPressure(Speed from, Speed to, Pressure qs) {
             From = from;
             To = to;
-            Qs = cs;
+            Qs = qs;
         }
 
         public Speed From { get; }
@@ -30,11 +30,10 @@ namespace FenneMex.Models {
         /// different units therefore counts as equal.
         /// </summary>
         public bool Equals(UBC97Table16FWindStagnationPressure other) {
-            UBC97Table16FWindStagnationPressure x = other;
             return
-                From.CompareTo(x.From) == 0 &&
-                To.CompareTo(x.To) == 0 &&
-                Qs.CompareTo(x.Qs) == 0;
+                From.CompareTo(other.From) == 0 &&
+                To.CompareTo(other.To) == 0 &&
+                Qs.CompareTo(other.Qs) == 0;
         }
 
         /// <summary>

@@ -34,13 +34,12 @@ namespace FenneMex.Models {
         /// factors must be exactly equal as doubles.
         /// </summary>
         public bool Equals(UBC97Table16GItem other) {
-            UBC97Table16GItem x = other;
             return
-                From.CompareTo(x.From) == 0 &&
-                To.CompareTo(x.To) == 0 &&
-                ExposureB.Equals(x.ExposureB) &&
-                ExposureC.Equals(x.ExposureC) &&
-                ExposureD.Equals(x.ExposureD);
+                From.CompareTo(other.From) == 0 &&
+                To.CompareTo(other.To) == 0 &&
+                ExposureB.Equals(other.ExposureB) &&
+                ExposureC.Equals(other.ExposureC) &&
+                ExposureD.Equals(other.ExposureD);
         }
         /// <summary>
         /// Each term is multiplied by 421 before the XOR. The bounds are hashed in feet, so equal

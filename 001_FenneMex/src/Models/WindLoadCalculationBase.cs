@@ -29,8 +29,8 @@ public abstract class WindLoadCalculationBase : IWindLoadCalculation
 
       // With maxSpeed 999 mph, the search starts from 499.5 mph, and the first step size is also
       // 499.5 mph.
-      Speed initialVInitialMaxSpeed = maxSpeed / 2;
-      Speed lastIncrementSpeed = maxSpeed - initialVInitialMaxSpeed;
+      Speed halfMaxSpeed = maxSpeed / 2;
+      Speed lastIncrementSpeed = maxSpeed - halfMaxSpeed;
 
       var calculationPrerequisites = new CalculationPrerequisites()
          .WithHeight(sections.CalculationPrerequisites.Height)
@@ -53,7 +53,7 @@ public abstract class WindLoadCalculationBase : IWindLoadCalculation
              sections.Support,
              calculationPrerequisites,
              lastIncrementSpeed,
-             initialVInitialMaxSpeed);
+             halfMaxSpeed);
 
          // Keep the minimum, because the structure fails at the speed of its weakest section.
          if (currentSpeed < calculatedMaxWindSpeed)
@@ -143,13 +143,13 @@ public abstract class WindLoadCalculationBase : IWindLoadCalculation
    /// Load = projected area (grown by ice) × wind pressure × drag coefficient. The result is given
    /// in pounds-force.
    /// </summary>
-   public virtual Force WindLoad(Section sectionNode, CalculationPrerequisites calculationPrerequisites)
+   public virtual Force WindLoad(Section section, CalculationPrerequisites calculationPrerequisites)
    {
-      ArgumentNullException.ThrowIfNull(sectionNode, nameof(sectionNode));
+      ArgumentNullException.ThrowIfNull(section, nameof(section));
 
-      var result = sectionNode.HorizontalProjectedArea(calculationPrerequisites.IceThickness) *
+      var result = section.HorizontalProjectedArea(calculationPrerequisites.IceThickness) *
                                    WindPressure(calculationPrerequisites) *
-                                   sectionNode.DragCoefficient;
+                                   section.DragCoefficient;
       return result.ToUnit(ForceUnit.PoundForce);
    }
 
