@@ -536,11 +536,11 @@ namespace FenneMex.Services
         }
 
         /// <summary>
-        /// This method determines whether or not the <paramref name="m"/> is unique and can be added to the material database or if it already exists.
+        /// This method determines whether or not the <paramref name="material"/> already exists in the material database.
         /// </summary>
-        /// <param name="m"></param>
+        /// <param name="material"></param>
         /// <returns></returns>
-        public bool IsMaterialUnique(Material m) => Materials.Any(mat => mat.Equals(m));
+        public bool MaterialExists(Material material) => Materials.Any(mat => mat.Equals(material));
 
         /// <summary>
         /// This method adds the specified <paramref name="tube"/> to the collection of method tubes if it is unique. Returns the already existing <see cref="Tube"/> or the new <see cref="Tube"/>.
@@ -655,11 +655,11 @@ namespace FenneMex.Services
         }
 
         /// <summary>
-        /// This method determines whether or not the <paramref name="t"/> is unique and can be added to the tube database or if it already exists.
+        /// This method determines whether or not the <paramref name="tube"/> already exists in the tube database.
         /// </summary>
-        /// <param name="t"></param>
+        /// <param name="tube"></param>
         /// <returns></returns>
-        public bool IsTubeUnique(Tube t) => Tubes.Any(tube => tube.Equals(t));
+        public bool TubeExists(Tube tube) => Tubes.Any(t => t.Equals(tube));
 
         public void ImportLicense(string filePath)
         {
@@ -794,7 +794,7 @@ namespace FenneMex.Services
             string notes = GetValueFromMessage(input, "NOTES");
 
             // Parse the SKU, URL, PPL, UL, and NOTES values
-            string current = !string.IsNullOrEmpty(sku)
+            string currentSku = !string.IsNullOrEmpty(sku)
                     ? sku
                     : string.Empty;
             string currentURL = !string.IsNullOrEmpty(url)
@@ -814,7 +814,7 @@ namespace FenneMex.Services
 
             // Create a new UnitCost struct and return it
             var currentUnitCost = new UnitCost(currentPrice, currentLength);
-            return new(current, currentURL, currentUnitCost, currentNotes);
+            return new(currentSku, currentURL, currentUnitCost, currentNotes);
         }
 
         private static async Task<IEnumerable<string>> GetRALDEVANSkus(CancellationToken cancellationToken)
@@ -834,9 +834,8 @@ namespace FenneMex.Services
                 XDocument document = XDocument.Parse(await httpResponseMessage.Content.ReadAsStringAsync(cancellationToken));
                 // Each "sku" child of the root gives one SKU string. A response without a root
                 // element throws.
-                IEnumerable<string> items = from element in document.Root!.Elements("sku")
-                                            select element.Value;
-                return items;
+                return from element in document.Root!.Elements("sku")
+                       select element.Value;
             }
             catch (HttpRequestException)
             {
@@ -887,7 +886,7 @@ namespace FenneMex.Services
                 // unit system and values.
                 currentString = currentString.Replace("][", "]|[");
                 string[] components = currentString.Split('|');
-                string current = components[0].Trim(removeElements);
+                string currentName = components[0].Trim(removeElements);
                 Density currentDensity = Density.Zero.ToUnit(DensityUnit.PoundPerCubicInch);
                 Pressure currentYield = Pressure.Zero.ToUnit(PressureUnit.PoundForcePerSquareInch);
                 // Legacy material lines carry no modulus, so every legacy material gets 10,000
@@ -918,7 +917,7 @@ namespace FenneMex.Services
                         : Pressure.FromMegapascals(value)
                     : Pressure.Parse(yieldString, CultureInfo.InvariantCulture);
 
-                Material currentMaterial = new(current, currentDensity, currentYield, currentMod);
+                Material currentMaterial = new(currentName, currentDensity, currentYield, currentMod);
                 // The stored material is looked up by name after the add, so tubes are linked to
                 // the repository's instance. That may be an existing entry that differs in values
                 // from the one read from the file.
@@ -1077,7 +1076,7 @@ namespace FenneMex.Services
                     string yieldString = GetValueFromMessage(components[1], "YS");
                     string modString = GetValueFromMessage(components[1], "M");
 
-                    string current = components[0].Trim(removeElements);
+                    string currentName = components[0].Trim(removeElements);
                     Density currentDensity = Density.Zero.ToUnit(DensityUnit.PoundPerCubicInch);
                     Pressure currentYield = Pressure.Zero.ToUnit(PressureUnit.PoundForcePerSquareInch);
                     Pressure currentMod = Pressure.Zero.ToUnit(PressureUnit.KilopoundForcePerSquareInch);
@@ -1085,7 +1084,7 @@ namespace FenneMex.Services
                     currentYield = Pressure.Parse(yieldString, CultureInfo.InvariantCulture);
                     currentMod = Pressure.Parse(modString, CultureInfo.InvariantCulture);
 
-                    Material currentMaterial = new(current, currentDensity, currentYield, currentMod);
+                    Material currentMaterial = new(currentName, currentDensity, currentYield, currentMod);
                     // AddNewMaterial adds unknown materials without raising MissingMaterial. A
                     // name that already exists with different values still raises
                     // ConflictingMaterial.
@@ -1151,9 +1150,8 @@ namespace FenneMex.Services
             {
                 using (StreamWriter sw = new(filename))
                 {
-                    // This is four spaces, not a line break. It separates the fields written on
-                    // one line.
-                    string newline = string.Empty.PadRight(4);
+                    // Four spaces separate the fields written on one line and indent each part.
+                    string padding = string.Empty.PadRight(4);
                     // This header is the text DetermineFileFormat looks for. Changing it makes
                     // saved files load as legacy.
                     sw.WriteLine("BridaVo RalsaLio Tubing File, Format Version 2.0", CultureInfo.InvariantCulture);
@@ -1169,8 +1167,8 @@ namespace FenneMex.Services
                         // A material line looks like "[6061-T6][D=0.09750 lb/in³;    YS=40000 psi;
                         // M=10000000 psi;]", with units included so the V2 reader can parse them.
                         sw.WriteLine($"[{material.Name}][" +
-                                              $"D={material.Density.ToString("F5", CultureInfo.InvariantCulture)};{newline}" +
-                                              $"YS={material.YieldStrength.ToString("F0", CultureInfo.InvariantCulture)};{newline}" +
+                                              $"D={material.Density.ToString("F5", CultureInfo.InvariantCulture)};{padding}" +
+                                              $"YS={material.YieldStrength.ToString("F0", CultureInfo.InvariantCulture)};{padding}" +
                                               $"M={material.ModulusOfElasticity.ToString("F0", CultureInfo.InvariantCulture)};" +
                                               $"]");
 
@@ -1187,9 +1185,9 @@ namespace FenneMex.Services
                         {
                             // A tube line writes X, Y and thickness with five decimals and then
                             // the shape name, which TryFromName reads back.
-                            sw.WriteLine($"X={tube.DimensionX.ToString("F5", CultureInfo.InvariantCulture)};{newline}" +
-                                                  $"Y={tube.DimensionY.ToString("F5", CultureInfo.InvariantCulture)};{newline}" +
-                                                  $"T={tube.Thickness.ToString("F5", CultureInfo.InvariantCulture)};{newline}" +
+                            sw.WriteLine($"X={tube.DimensionX.ToString("F5", CultureInfo.InvariantCulture)};{padding}" +
+                                                  $"Y={tube.DimensionY.ToString("F5", CultureInfo.InvariantCulture)};{padding}" +
+                                                  $"T={tube.Thickness.ToString("F5", CultureInfo.InvariantCulture)};{padding}" +
                                                   $"SHAPE={tube.Shape};");
                             foreach (Part part in tube.GetAllParts())
                             {
@@ -1198,10 +1196,10 @@ namespace FenneMex.Services
                                 {
                                     // Prices are written with two decimals, so finer amounts are
                                     // rounded when saved.
-                                    sw.WriteLine($"{newline}Part=[SKU={part.Sku};{newline}" +
-                                                          $"PPL={part.CostPerUnit.Cost.ToString("F2", CultureInfo.InvariantCulture)};{newline}" +
-                                                          $"UL={part.CostPerUnit.UnitLength.ToString("F5", CultureInfo.InvariantCulture)};{newline}" +
-                                                          $"DETAILURL={part.PartDetailURL};{newline}" +
+                                    sw.WriteLine($"{padding}Part=[SKU={part.Sku};{padding}" +
+                                                          $"PPL={part.CostPerUnit.Cost.ToString("F2", CultureInfo.InvariantCulture)};{padding}" +
+                                                          $"UL={part.CostPerUnit.UnitLength.ToString("F5", CultureInfo.InvariantCulture)};{padding}" +
+                                                          $"DETAILURL={part.PartDetailURL};{padding}" +
                                                           $"NOTES={part.Notes};]");
                                 }
                             }

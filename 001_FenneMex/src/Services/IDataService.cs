@@ -36,7 +36,7 @@ public interface IDataService<T>
    /// <summary>
    /// The action is used when no event handler decides. Skip is the default.
    /// </summary>
-   Material AddMaterial(Material materiall, MissingMaterialAction defaultAction = MissingMaterialAction.Skip);
+   Material AddMaterial(Material material, MissingMaterialAction defaultAction = MissingMaterialAction.Skip);
    void RemoveMaterial(Material material);
    Tube AddTube(Tube tube, MissingTubeAction defaultAction = MissingTubeAction.Skip);
    void RemoveTube(Tube tube);

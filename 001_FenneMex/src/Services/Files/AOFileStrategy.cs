@@ -28,7 +28,7 @@ internal sealed class AOFileStrategy : FileStrategyBase, ISaveStrategy
         var measurementSystem = MeasurementSystem.Equals(Enumerations.MeasurementSystem.English) ? "inches" : "millimeters";
 
         // Takes the frequency of the first driven element, or 0 MHz when no element is driven.
-        var drivenElement = antenna.Boom.Elements
+        var drivenFrequency = antenna.Boom.Elements
             .Where(element => element.IsDrivenElement)
             .Select(x => x.Frequency)
             .DefaultIfEmpty(UnitsNet.Frequency.FromMegahertz(0))
@@ -45,7 +45,7 @@ internal sealed class AOFileStrategy : FileStrategyBase, ISaveStrategy
             : antenna.Name);
 
         tw.WriteLine("Free Space");
-        tw.WriteLine(drivenElement.ToString(CultureInfo.InvariantCulture));
+        tw.WriteLine(drivenFrequency.ToString(CultureInfo.InvariantCulture));
         tw.WriteLine($"{totalWireSegments} 6061-T6 wires, {measurementSystem}");
 
         foreach (var element in antenna.Boom.Elements)

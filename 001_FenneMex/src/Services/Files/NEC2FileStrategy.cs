@@ -14,8 +14,6 @@ internal sealed class NEC2FileStrategy : FileStrategyBase, ISaveStrategy
 
     public void Save(string filePath, Antenna antenna)
     {
-        _ = MeasurementSystem.Equals(Enumerations.MeasurementSystem.English);
-
         using TextWriter writer = new StreamWriter(filePath);
         // Order matters: comment line, then wire blocks, then one geometry-end card after the last
         // element's wires (NEC-2 ends the geometry at the first GE), then the end card last.
@@ -56,21 +54,21 @@ internal sealed class NEC2FileStrategy : FileStrategyBase, ISaveStrategy
 
         UnitsNet.Length elementLocation = element.Location;
 
-        int segmentNumber = 0;
+        int wireTag = 0;
 
-        int tubeTypeNumber = 1;
+        int segmentCount = 1;
 
         // Sections are walked outermost-first so the negative half of the element is written from
-        // its tip in towards the boom, giving each wire a rising segment number along the element.
+        // its tip in towards the boom, giving each wire a rising tag along the element.
         foreach (SectionNode node in element.Sections.MechanicalSections.Reverse())
         {
-            segmentNumber++;
+            wireTag++;
             // A section starting at zero is the centre piece; it is written once as a single wire
             // spanning from minus its end to plus its end, so it is skipped in the second loop.
             if (node.Item.Interval.Start.CompareTo(UnitsNet.Length.Zero) == 0)
             {
                 result.AppendLine(
-                    $"GW {segmentNumber} {tubeTypeNumber}" +
+                    $"GW {wireTag} {segmentCount}" +
                     $"   {Output(elementLocation)} -{Output(node.Item.Interval.End)} {Output(height)}" +
                     $"   {Output(elementLocation)} {Output(node.Item.Interval.End)} {Output(height)}" +
                     $"    {Output(node.Item.Tube.Cx)}");
@@ -78,23 +76,23 @@ internal sealed class NEC2FileStrategy : FileStrategyBase, ISaveStrategy
             else
             {
                 result.AppendLine(
-                    $"GW {segmentNumber} {tubeTypeNumber}" +
+                    $"GW {wireTag} {segmentCount}" +
                     $"   {Output(elementLocation)} -{Output(node.Item.Interval.End)} {Output(height)}" +
                     $"   {Output(elementLocation)} -{Output(node.Item.Interval.Start)} {Output(height)}" +
                     $"    {Output(node.Item.Tube.Cx)}");
             }
         }
 
-        // Second pass writes the positive half inner-to-outer, continuing the segment numbering
-        // from the first pass; the centre section is excluded here because it was already emitted
+        // Second pass writes the positive half inner-to-outer, continuing the wire tags from the
+        // first pass; the centre section is excluded here because it was already emitted
         // across both sides.
         foreach (SectionNode node in element.Sections.MechanicalSections)
         {
             if (node.Item.Interval.Start.CompareTo(UnitsNet.Length.Zero) != 0)
             {
-                segmentNumber++;
+                wireTag++;
                 result.AppendLine(
-                    $"GW {segmentNumber} {tubeTypeNumber}" +
+                    $"GW {wireTag} {segmentCount}" +
                     $"   {Output(elementLocation)} {Output(node.Item.Interval.Start)} {Output(height)}" +
                     $"   {Output(elementLocation)} {Output(node.Item.Interval.End)} {Output(height)}" +
                     $"    {Output(node.Item.Tube.Cx)}");

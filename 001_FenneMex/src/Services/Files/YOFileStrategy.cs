@@ -18,7 +18,7 @@ internal sealed class YOFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
     {
         // The unit word written here is what the loader later matches after the comma to pick
         // metric or English.
-        var v = MeasurementSystem.Equals(Enumerations.MeasurementSystem.English) ? "inches" : "millimeters";
+        var unitName = MeasurementSystem.Equals(Enumerations.MeasurementSystem.English) ? "inches" : "millimeters";
         // Lengths are written in the unit that word names.
         var unit = MeasurementSystem.Equals(Enumerations.MeasurementSystem.English) ? UnitsNet.Units.LengthUnit.Inch : UnitsNet.Units.LengthUnit.Millimeter;
 
@@ -28,7 +28,7 @@ internal sealed class YOFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         writer.WriteLine(string.IsNullOrEmpty(antenna.Name) ? Path.GetFileName(filePath).ToLowerInvariant() : antenna.Name);
         OutputElementFrequencies(antenna, writer);
 
-        writer.WriteLine($"{antenna.Boom.Elements.Count}  elements, {v}");
+        writer.WriteLine($"{antenna.Boom.Elements.Count}  elements, {unitName}");
 
         // One line of the tube sizes the elements use, widest first as they telescope from the
         // boom centre outwards; the loader reads one column per size.
@@ -147,26 +147,26 @@ internal sealed class YOFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
                 currentLine = currentLine + 1;
 
                 ElementSections elementSections = new(new SectionNode(new Section()), antennaResult.CalculationPrerequisites);
-                string notes = string.Empty;
+                string elementName = string.Empty;
 
                 double[] elementDimensions = Array.ConvertAll(CompressSpaces(fileContents[currentLine]).Split(' '), s => double.Parse(s, CultureInfo.InvariantCulture));
                 UnitsNet.Length locationFromBackOfBoom = MeasurementSystem == Enumerations.MeasurementSystem.English ? UnitsNet.Length.FromInches(elementDimensions[0]) : UnitsNet.Length.FromMillimeters(elementDimensions[0]);
 
                 // Each column's length is laid end to end from the boom centre, so lengths 10, 20,
                 // 0 make sections 0–10 and 10–30 and the zero column adds none.
-                int tagCount = tubingsizes.Length;
+                int sizeCount = tubingsizes.Length;
                 var position = UnitsNet.Length.FromInches(0.0);
-                for (int tagIndex = 0; tagIndex < tagCount; tagIndex++)
+                for (int sizeIndex = 0; sizeIndex < sizeCount; sizeIndex++)
                 {
-                    var sectionLength = MeasurementSystem == Enumerations.MeasurementSystem.English ? UnitsNet.Length.FromInches(elementDimensions[tagIndex + 1]) : UnitsNet.Length.FromMillimeters(elementDimensions[tagIndex + 1]);
+                    var sectionLength = MeasurementSystem == Enumerations.MeasurementSystem.English ? UnitsNet.Length.FromInches(elementDimensions[sizeIndex + 1]) : UnitsNet.Length.FromMillimeters(elementDimensions[sizeIndex + 1]);
 
                     if (sectionLength.CompareTo(UnitsNet.Length.Zero) != 0)
                     {
                         var positionEnd = position + sectionLength;
 
                         Shape shape = Shape.Round;
-                        UnitsNet.Length tubeDiameterX = MeasurementSystem == Enumerations.MeasurementSystem.English ? UnitsNet.Length.FromInches(tubingsizes[tagIndex]) : UnitsNet.Length.FromMillimeters(tubingsizes[tagIndex]);
-                        UnitsNet.Length tubeDiameterY = MeasurementSystem == Enumerations.MeasurementSystem.English ? UnitsNet.Length.FromInches(tubingsizes[tagIndex]) : UnitsNet.Length.FromMillimeters(tubingsizes[tagIndex]);
+                        UnitsNet.Length tubeDiameterX = MeasurementSystem == Enumerations.MeasurementSystem.English ? UnitsNet.Length.FromInches(tubingsizes[sizeIndex]) : UnitsNet.Length.FromMillimeters(tubingsizes[sizeIndex]);
+                        UnitsNet.Length tubeDiameterY = MeasurementSystem == Enumerations.MeasurementSystem.English ? UnitsNet.Length.FromInches(tubingsizes[sizeIndex]) : UnitsNet.Length.FromMillimeters(tubingsizes[sizeIndex]);
                         var minTubeYieldStrength = UnitsNet.Pressure.FromPoundsForcePerSquareInch(10000);
 
                         // The tube search compares in English units, so a metric reading is
@@ -216,7 +216,7 @@ internal sealed class YOFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
                     }
                 }
                 elementSections.WithSupport(UnitsNet.Length.FromInches(0.0));
-                Element element = new(notes, locationFromBackOfBoom, elementSections);
+                Element element = new(elementName, locationFromBackOfBoom, elementSections);
                 elements.Add(element);
             }
         }

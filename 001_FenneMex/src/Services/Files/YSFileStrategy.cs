@@ -47,7 +47,7 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
     {
         using TextWriter writer = new StreamWriter( filePath );
         // Keep the caller's system so it can be put back once the English-unit write is done.
-        MeasurementSystem final = MeasurementSystem;
+        MeasurementSystem originalMeasurementSystem = MeasurementSystem;
         MeasurementSystem = MeasurementSystem.English;
         writer.WriteLine( antenna.Name ?? string.Empty ); // name
         writer.WriteLine( $"Created: {DateTime.Now:MM-dd-yyyy hh:mm:ss} by RalsaLio" ); // not sure what this is used for.
@@ -102,11 +102,11 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         }
 
         writer.WriteLine( $"NOTES:" );
-        string[] sl = antenna.Notes.Split( ' ' );
+        string[] words = antenna.Notes.Split( ' ' );
         // Greedy word wrap. A word starts a new line when the current line's length plus the
         // word's length reaches 80. For example, a 76-character line plus a 4-letter word gives
         // 80, so the word moves down. Otherwise it is appended after a space.
-        foreach ( string item in sl.Skip( 1 ).Aggregate( sl.Take( 1 ).ToList(), ( l, w ) =>
+        foreach ( string item in words.Skip( 1 ).Aggregate( words.Take( 1 ).ToList(), ( l, w ) =>
         {
             if ( l.Last().Length + w.Length >= 80 )
             {
@@ -122,7 +122,7 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
             writer.WriteLine( item ?? string.Empty );
         }
         writer.Flush();
-        MeasurementSystem = final;
+        MeasurementSystem = originalMeasurementSystem;
     }
 
     public Antenna Load( string path )
@@ -166,19 +166,19 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         {
             // The writer emits "Load Spec = ," and the pattern expects "=,". This replace joins
             // them once the spaces are compressed.
-            string compressedConent = CompressSpaces( fileContents[line] ).Replace( "= ,", "=," );
+            string compressedContent = CompressSpaces( fileContents[line] ).Replace( "= ,", "=," );
             string tokenString = "freq =, {Frequency:IsNumeric} FOS =, {FactorOfSafety:IsNumeric} Load Spec =, {Value1}, Height =, {Height:IsNumeric}";
             // Height is stored in feet, unlike every other length in the file, which is in inches.
-            height = Length.FromFeet( ParseDouble( tokenizer.Tokenize( tokenString, compressedConent ).First( "Height" ).ToString() ) );
+            height = Length.FromFeet( ParseDouble( tokenizer.Tokenize( tokenString, compressedContent ).First( "Height" ).ToString() ) );
         }
 
-        Length mounPoint = Length.FromInches( 0 );
+        Length mountPoint = Length.FromInches( 0 );
         line = Array.FindIndex( fileContents, t => t.StartsWith( "mast location", StringComparison.InvariantCultureIgnoreCase ) );
         if ( line > -1 )
         {
-            string compressedConent = CompressSpaces( fileContents[line] );
+            string compressedContent = CompressSpaces( fileContents[line] );
             string tokenString = "Mast Location =, {Location:IsNumeric} Mastplate, {Value1} {Value2} {Value3}";
-            mounPoint = Length.FromInches( ParseDouble( tokenizer.Tokenize( tokenString, compressedConent ).First( "Location" ).ToString() ) );
+            mountPoint = Length.FromInches( ParseDouble( tokenizer.Tokenize( tokenString, compressedContent ).First( "Location" ).ToString() ) );
         }
 
         int numberOfSections = 0;
@@ -188,9 +188,9 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         line = Array.FindIndex( fileContents, t => t.StartsWith( "boom sections", StringComparison.InvariantCultureIgnoreCase ) );
         if ( line > -1 )
         {
-            string compressedConent = CompressSpaces( fileContents[line] );
+            string compressedContent = CompressSpaces( fileContents[line] );
             string tokenString = "Boom Sections, {NumberOfSections:IsNumeric} {Material}, {MaterialYieldStrength:IsNumeric} {MaterialUltimateStrength:IsNumeric}";
-            TokenizeResult tokenizeResult = tokenizer.Tokenize( tokenString, compressedConent );
+            TokenizeResult tokenizeResult = tokenizer.Tokenize( tokenString, compressedContent );
             numberOfSections = int.Parse( tokenizeResult.First( "NumberOfSections" ).ToString() );
             materialYieldStrength = Pressure.FromPoundsForcePerSquareInch( int.Parse( tokenizeResult.First( "MaterialYieldStrength" ).ToString() ) );
             // An exact name match is required. With no match the material falls back to
@@ -218,10 +218,10 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
             for ( int counter = 0; counter < numberOfSections; counter++ )
             {
                 Length sectionStart = sectionLocation;
-                int sectionerLine = line + 1 + counter; // line where the info is, bumping down one when each section is processed
-                string compressedConent = CompressSpaces( fileContents[sectionerLine] );
+                int sectionLine = line + 1 + counter; // line where the info is, bumping down one when each section is processed
+                string compressedContent = CompressSpaces( fileContents[sectionLine] );
                 string tokenString = "{Diameter:IsNumeric} {Thickness:IsNumeric} {Length:IsNumeric} {Value1:IsNumeric}";
-                TokenizeResult tokenizedResult = tokenizer.Tokenize( tokenString, compressedConent );
+                TokenizeResult tokenizedResult = tokenizer.Tokenize( tokenString, compressedContent );
                 Length sectionDia = Length.FromInches( ParseDouble( tokenizedResult.First( "Diameter" ).ToString() ) );
                 Length sectionThickness = Length.FromInches( ParseDouble( tokenizedResult.First( "Thickness" ).ToString() ) );
                 Length sectionLength = Length.FromInches( ParseDouble( tokenizedResult.First( "Length" ).ToString() ) );
@@ -273,7 +273,7 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         }
 
         antennaResult.WithHeight( height );
-        antennaResult.Boom.WithMountPoint( mounPoint );
+        antennaResult.Boom.WithMountPoint( mountPoint );
     }
 
     private void LoadElements( Antenna antennaResult, string[] fileContents )
@@ -287,24 +287,24 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
         int line = Array.FindIndex( fileContents, t => t.Contains( " Elements," ) );
         if ( line > -1 )
         {
-            string compressedConent = CompressSpaces( fileContents[line] );
+            string compressedContent = CompressSpaces( fileContents[line] );
             string tokenString = "{NumberOfElements} Elements, {Material}, {MaterialYieldStrength:IsNumeric} {MaterialUltimateStrength:IsNumeric}";
-            var t = tokenizer.Tokenize( tokenString, compressedConent );
-            numberOfElements = int.Parse( t.First( "NumberOfElements" )
+            var tokenizeResult = tokenizer.Tokenize( tokenString, compressedContent );
+            numberOfElements = int.Parse( tokenizeResult.First( "NumberOfElements" )
                 .ToString() );
             material = Materials
-                .Where( m => m.Name == t.First( "Material" ).ToString() )
+                .Where( m => m.Name == tokenizeResult.First( "Material" ).ToString() )
                 .DefaultIfEmpty( Material.Empty ).FirstOrDefault();
-            materialYieldStrength = Pressure.FromPoundsForcePerSquareInch( int.Parse( t.First( "MaterialYieldStrength" ).ToString() ) );
+            materialYieldStrength = Pressure.FromPoundsForcePerSquareInch( int.Parse( tokenizeResult.First( "MaterialYieldStrength" ).ToString() ) );
 
             var filteredTubes = Tubes.Where( t => t.Material.Equals( material ) );
             if ( material.Equals( Material.Empty ) )
             {
-                Issues.Add( $"Unable to locate the material specified for the element: {t.First( "Material" )}" );
+                Issues.Add( $"Unable to locate the material specified for the element: {tokenizeResult.First( "Material" )}" );
             }
             else if( !filteredTubes.Any() )
             {
-                Issues.Add( $"Unable to locate tubes for the element made of the material: {t.First( "Material" )}" );
+                Issues.Add( $"Unable to locate tubes for the element made of the material: {tokenizeResult.First( "Material" )}" );
             }
         }
 
@@ -323,9 +323,9 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
                     ElementSections elementSections = new( new SectionNode( new Section() ), antennaResult.CalculationPrerequisites );
                     int numberOfSections = 0;
                     Length sectionLocationX = Length.FromInches( 0.0 );
-                    string compressedConent = CompressSpaces( fileContents[line] );
+                    string compressedContent = CompressSpaces( fileContents[line] );
                     string tokenString = "{Name}, {Location:IsNumeric} {NumberOfSections:IsNumeric} {MountWt:IsNumeric} {A1:IsNumeric} {A2:IsNumeric}";
-                    TokenizeResult tokenizeElementResult = tokenizer.Tokenize( tokenString, compressedConent );
+                    TokenizeResult tokenizeElementResult = tokenizer.Tokenize( tokenString, compressedContent );
                     string name = tokenizeElementResult.First( "Name" ).ToString();
                     Length location = Length.FromInches( ParseDouble( tokenizeElementResult.First( "Location" ).ToString() ) );
                     numberOfSections = int.Parse( tokenizeElementResult.First( "NumberOfSections" ).ToString() );
@@ -334,14 +334,14 @@ internal sealed class YSFileStrategy : FileStrategyBase, ILoadStrategy, ISaveStr
                     // upward, so a block at element line 10 with three sections reads lines 13, 12
                     // and 11.
                     line += numberOfSections;
-                    for ( int elementCounter = 0; elementCounter < numberOfSections; elementCounter++ )
+                    for ( int sectionCounter = 0; sectionCounter < numberOfSections; sectionCounter++ )
                     {
-                        lineSection = line - elementCounter;
+                        lineSection = line - sectionCounter;
                         Length sectionLocationX0 = sectionLocationX;
-                        string compressedSectionConent = CompressSpaces( fileContents[lineSection] );
+                        string compressedSectionContent = CompressSpaces( fileContents[lineSection] );
                         string tokenSectionString =
                             "{Diameter:IsNumeric} {Thickness:IsNumeric} {ExposedLength:IsNumeric} {TotalLength:IsNumeric}";
-                        TokenizeResult tokenizedElementSectionResult = tokenizer.Tokenize( tokenSectionString, compressedSectionConent );
+                        TokenizeResult tokenizedElementSectionResult = tokenizer.Tokenize( tokenSectionString, compressedSectionContent );
                         Length diameter = Length.FromInches( ParseDouble( tokenizedElementSectionResult.First( "Diameter" ).ToString() ) );
                         Length thickness = Length.FromInches( ParseDouble( tokenizedElementSectionResult.First( "Thickness" ).ToString() ) );
                         Length totalLength = Length.FromInches( ParseDouble( tokenizedElementSectionResult.First( "TotalLength" ).ToString() ) );

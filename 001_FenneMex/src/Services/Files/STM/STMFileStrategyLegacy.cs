@@ -82,14 +82,14 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
                     string elementName = input.Substring(0, input.LastIndexOf(',')).Trim('"');
                     // The text after the last comma holds the mount location, the section count
                     // and an optional support position, separated by spaces.
-                    string[] stuff = input.Substring(input.LastIndexOf(',') + 1).Trim().Trim(';').Split(' ');
+                    string[] fields = input.Substring(input.LastIndexOf(',') + 1).Trim().Trim(';').Split(' ');
 
-                    var elementMountLocation = BaseStrategy.TranslateToLengthInchLegacy(stuff[0]);
+                    var elementMountLocation = BaseStrategy.TranslateToLengthInchLegacy(fields[0]);
 
-                    int noOfSections = FileStrategyBase.ParseInt(stuff[1]);
+                    int noOfSections = FileStrategyBase.ParseInt(fields[1]);
 
                     // decode support position if it exists
-                    var elementTubeSupport = stuff.Length < 3 || string.IsNullOrWhiteSpace(stuff[2]) ? BaseStrategy.TranslateToLengthInchLegacy("0") : BaseStrategy.TranslateToLengthInchLegacy(stuff[2]);
+                    var elementTubeSupport = fields.Length < 3 || string.IsNullOrWhiteSpace(fields[2]) ? BaseStrategy.TranslateToLengthInchLegacy("0") : BaseStrategy.TranslateToLengthInchLegacy(fields[2]);
 
                     // add physical sections
                     var readRawSections = CombineReadSectionsLegacy(GetRawSectionStrings(sr, noOfSections));
@@ -109,8 +109,8 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
         // An empty placeholder element is added so the boom always has at least one element.
         if (elements.Count == 0) 
         {
-            ElementSections sectionss = new(new SectionNode(new Section()), antennaResult.CalculationPrerequisites);
-            Element emptyElement = new(string.Empty, Length.FromInches(0), sectionss);
+            ElementSections sections = new(new SectionNode(new Section()), antennaResult.CalculationPrerequisites);
+            Element emptyElement = new(string.Empty, Length.FromInches(0), sections);
             elements.Add(emptyElement);
         }
 
@@ -160,13 +160,12 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
         // Only BinPacking is active. The default arm also routes to it.
         TubeSelectionAlgorithm selectionAlgorithm = TubeSelectionAlgorithm.BinPacking; // CHANGE THIS LINE TO SWITCH ALGORITHMS
 
-        var preferredTubes = selectionAlgorithm switch
+        return selectionAlgorithm switch
         {
             TubeSelectionAlgorithm.Original => SelectEquivalentTubesOriginal(shape, tubeDiameterX, tubeDiameterY, tubeThickness, minTubeYieldStrength),
             TubeSelectionAlgorithm.BinPacking => SelectEquivalentTubesBinPacking(shape, tubeDiameterX, tubeDiameterY, tubeThickness, minTubeYieldStrength),
             _ => SelectEquivalentTubesBinPacking(shape, tubeDiameterX, tubeDiameterY, tubeThickness, minTubeYieldStrength),
         };
-        return preferredTubes;
     }
 
     /// <summary>
@@ -177,7 +176,7 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
     {
         Length stepSize = Length.FromInches(0.1);
 
-        List<List<Tube>> tmpList = [];
+        List<List<Tube>> candidates = [];
 
         // A candidate must be the same shape, at least the required yield strength, and no thicker
         // than the remaining thickness. Each dimension must lie within 0.1 in below the target.
@@ -193,11 +192,11 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
                 // twice the wall) and the leftover thickness. There is no depth limit here.
                 lst.AddRange(SelectEquivalentTubesOriginal(tube.Shape, tube.DimensionX - tube.Thickness * 2.0, tube.DimensionY - tube.Thickness * 2.0, tubeThickness - tube.Thickness, minTubeYieldStrength));
                 if (lst.Any())
-                    tmpList.Add(lst);
+                    candidates.Add(lst);
             }
             // Sets are ranked by total wall thickness.
-            var maxThickness = tmpList.Select(lst => lst.Sum(l => l.Thickness.Value)).Max();
-            var selected = tmpList.Where(lst => lst.Sum(l => l.Thickness.Value) == maxThickness).Where(lst => lst.Max(l => l.Material.YieldStrength.Value) >= minTubeYieldStrength.Value).First();
+            var maxThickness = candidates.Select(lst => lst.Sum(l => l.Thickness.Value)).Max();
+            var selected = candidates.Where(lst => lst.Sum(l => l.Thickness.Value) == maxThickness).Where(lst => lst.Max(l => l.Material.YieldStrength.Value) >= minTubeYieldStrength.Value).First();
             if (selected.Any())
             {
                 return selected;
@@ -332,10 +331,10 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
         if (result.Any())
         {
             var totalThickness = result.Sum(t => t.Thickness.Value);
-            var minYieldFound = result.Max(t => t.Material.YieldStrength.Value);
+            var maxYieldFound = result.Max(t => t.Material.YieldStrength.Value);
             // A result is accepted at 90% of the required thickness. Every chosen tube already
             // meets the yield minimum because of the filter.
-            if (totalThickness >= tubeThickness.Value * 0.9 && minYieldFound >= minTubeYieldStrength.Value)
+            if (totalThickness >= tubeThickness.Value * 0.9 && maxYieldFound >= minTubeYieldStrength.Value)
             {
                 return result;
             }
@@ -364,26 +363,26 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
         // The list is reversed, so the combined list comes back in reverse file order.
         foreach (string? readSection in readSections.ToArray().Reverse())
         {
-            string compliedSection = FileStrategyBase.CompressSpaces(readSection);
-            string[] stuff = compliedSection.Split(' ');
-            string[] lastStuff = readSectionStrings.LastOrDefault()?.Split(' ') ?? [];
+            string compressedSection = FileStrategyBase.CompressSpaces(readSection);
+            string[] fields = compressedSection.Split(' ');
+            string[] lastFields = readSectionStrings.LastOrDefault()?.Split(' ') ?? [];
             // Sections are walked last to first, so a line merges into the one just added when
             // both have the same first two fields and the same optional fields from the fifth on
             // (or neither has them); the third and fourth fields are summed. Example: "1 0.058 12
             // 0.3 a b" and "1 0.058 24 0.5 a b" give "1 0.058 36 0.8 a b", while "1 0.05 ..."
             // stays apart from "1 0.058 ...". Each line needs at least four space-separated fields.
-            if (lastStuff.Length != 0 && lastStuff.Take(2).Concat(lastStuff.Skip(4)).SequenceEqual(stuff.Take(2).Concat(stuff.Skip(4)), StringComparer.InvariantCultureIgnoreCase))
+            if (lastFields.Length != 0 && lastFields.Take(2).Concat(lastFields.Skip(4)).SequenceEqual(fields.Take(2).Concat(fields.Skip(4)), StringComparer.InvariantCultureIgnoreCase))
             {
-                string[] sectionStuff = readSectionStrings.Last().Split(' ');
-                double length = FileStrategyBase.ParseDouble(sectionStuff[2]) + FileStrategyBase.ParseDouble(stuff[2]);
-                double weight = FileStrategyBase.ParseDouble(sectionStuff[3]) + FileStrategyBase.ParseDouble(stuff[3]);
-                string newSectionString = string.Join(" ", [stuff[0], stuff[1], length.ToString(CultureInfo.InvariantCulture), weight.ToString(CultureInfo.InvariantCulture), .. stuff.Skip(4)]);
+                string[] lastSectionFields = readSectionStrings.Last().Split(' ');
+                double length = FileStrategyBase.ParseDouble(lastSectionFields[2]) + FileStrategyBase.ParseDouble(fields[2]);
+                double weight = FileStrategyBase.ParseDouble(lastSectionFields[3]) + FileStrategyBase.ParseDouble(fields[3]);
+                string newSectionString = string.Join(" ", [fields[0], fields[1], length.ToString(CultureInfo.InvariantCulture), weight.ToString(CultureInfo.InvariantCulture), .. fields.Skip(4)]);
                 readSectionStrings.Remove(readSectionStrings.Last());
                 readSectionStrings.Add(newSectionString);
             }
             else
             {
-                readSectionStrings.Add(compliedSection);
+                readSectionStrings.Add(compressedSection);
             }
         }
         return readSectionStrings;
@@ -414,14 +413,14 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
 
         input = FileStrategyBase.CompressSpaces(input);
         boomName = input.Substring(0, input.LastIndexOf(',')).Trim('"');
-        string[] stuff = input.Substring(input.LastIndexOf(',') + 1).Trim().Trim(';').Split(' ');
+        string[] fields = input.Substring(input.LastIndexOf(',') + 1).Trim().Trim(';').Split(' ');
 
-        int noOfSections = FileStrategyBase.ParseInt(stuff[1]);
+        int noOfSections = FileStrategyBase.ParseInt(fields[1]);
         // decode boom reflector support if it exists
-        boomReflectorSupport = stuff.Length >= 3 && !string.IsNullOrWhiteSpace(stuff[2]) ? BaseStrategy.TranslateToLengthInchLegacy(stuff[2]) : BaseStrategy.TranslateToLengthInchLegacy("0");
+        boomReflectorSupport = fields.Length >= 3 && !string.IsNullOrWhiteSpace(fields[2]) ? BaseStrategy.TranslateToLengthInchLegacy(fields[2]) : BaseStrategy.TranslateToLengthInchLegacy("0");
 
         // decode boom director support if it exists
-        boomDirectorSupport = stuff.Length >= 4 && !string.IsNullOrWhiteSpace(stuff[3]) ? BaseStrategy.TranslateToLengthInchLegacy(stuff[3]) : BaseStrategy.TranslateToLengthInchLegacy("0");
+        boomDirectorSupport = fields.Length >= 4 && !string.IsNullOrWhiteSpace(fields[3]) ? BaseStrategy.TranslateToLengthInchLegacy(fields[3]) : BaseStrategy.TranslateToLengthInchLegacy("0");
 
         var readRawSections = CombineReadSectionsLegacy(GetRawSectionStrings(sr, noOfSections));
 
@@ -441,8 +440,8 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
         // not from the merged list.
         for (int i = currentLineIndex + 1; i < (currentLineIndex + 1 + noOfBoomSections); ++i)
         {
-            string[] tmp = FileStrategyBase.CompressSpaces(fileContents[i]).Split(' ');
-            accuLength += FileStrategyBase.ParseDouble(tmp[2]);
+            string[] lineFields = FileStrategyBase.CompressSpaces(fileContents[i]).Split(' ');
+            accuLength += FileStrategyBase.ParseDouble(lineFields[2]);
         }
 
         boomMountPoint = BaseStrategy.TranslateToLengthInchLegacy(accuLength.ToString(CultureInfo.InvariantCulture));
@@ -458,18 +457,18 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
             {
                 var previousNode = sections.PhysicalSections.Last();
 
-                string[] sectionSoup = section.Split(' ');
+                string[] sectionFields = section.Split(' ');
 
                 Shape tubeShape = Shape.Round;
                 Pressure tubeYieldStrength = Pressure.FromKilopoundsForcePerSquareInch(0);
 
-                var tubeDimensionX = BaseStrategy.TranslateToLengthInchLegacy(sectionSoup[0]);
+                var tubeDimensionX = BaseStrategy.TranslateToLengthInchLegacy(sectionFields[0]);
                 Length tubeDimensionY = tubeDimensionX;
-                var tubeThickness = BaseStrategy.TranslateToLengthInchLegacy(sectionSoup[1]);
+                var tubeThickness = BaseStrategy.TranslateToLengthInchLegacy(sectionFields[1]);
 
-                var tubeXOverlap = BaseStrategy.TranslateToLengthInchLegacy(sectionSoup[2]);
+                var tubeXOverlap = BaseStrategy.TranslateToLengthInchLegacy(sectionFields[2]);
 
-                var tubeSectionLength = BaseStrategy.TranslateToLengthInchLegacy(sectionSoup[3]);
+                var tubeSectionLength = BaseStrategy.TranslateToLengthInchLegacy(sectionFields[3]);
 
                 // A zero length falls back to the overlap value.
                 if (tubeSectionLength.CompareTo(Length.Zero) == 0)
@@ -480,18 +479,18 @@ internal sealed class STMFileStrategyLegacy : STMVersionStrategyBase, ISTMLoadSt
                 // Yield strength is 35000 psi unless a fifth field is present.
                 tubeYieldStrength = Pressure.FromPoundsForcePerSquareInch(35000);
 
-                if (sectionSoup.Length > 4)
+                if (sectionFields.Length > 4)
                 {
-                    tubeYieldStrength = BaseStrategy.TranslateToPressurePsiLegacy(sectionSoup[4]);
+                    tubeYieldStrength = BaseStrategy.TranslateToPressurePsiLegacy(sectionFields[4]);
                 }
 
                 // Density is 0.0975 lb/in³ unless a sixth field is present. It is used only in the
                 // error message.
                 Density tubeDensity = Density.FromPoundsPerCubicInch(0.0975);
 
-                if (sectionSoup.Length > 5)
+                if (sectionFields.Length > 5)
                 {
-                    tubeDensity = BaseStrategy.TranslateToDensity(sectionSoup[5]);
+                    tubeDensity = BaseStrategy.TranslateToDensity(sectionFields[5]);
                 }
 
                 try

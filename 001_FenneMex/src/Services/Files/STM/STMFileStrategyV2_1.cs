@@ -47,10 +47,10 @@ internal sealed class STMFileStrategyV2_1(IMaterialTubeRepository repository, Fi
             foreach (string matLine in matLines)
             {
                 string materialName = DataService<Antenna>.GetValueFromMessage(matLine, "MAT").Trim('"');
-                UnitsNet.Density unknownDensity = UnitsNet.Density.Parse(DataService<Antenna>.GetValueFromMessage(matLine, "D"), CultureInfo.InvariantCulture);
+                UnitsNet.Density materialDensity = UnitsNet.Density.Parse(DataService<Antenna>.GetValueFromMessage(matLine, "D"), CultureInfo.InvariantCulture);
                 UnitsNet.Pressure materialYieldStrength = UnitsNet.Pressure.Parse(DataService<Antenna>.GetValueFromMessage(matLine, "YS"), CultureInfo.InvariantCulture);
                 UnitsNet.Pressure materialModulusOfElasticity = UnitsNet.Pressure.Parse(DataService<Antenna>.GetValueFromMessage(matLine, "M"), CultureInfo.InvariantCulture);
-                Material readMaterial = new(materialName, unknownDensity, materialYieldStrength, materialModulusOfElasticity);
+                Material readMaterial = new(materialName, materialDensity, materialYieldStrength, materialModulusOfElasticity);
                 // Materials are registered before any section is read, so a section whose tube is
                 // not in the repository can still find its material further down.
                 resolvedMaterials[materialName] = Repository.AddMaterial(readMaterial, MissingMaterialAction.Skip);
