@@ -24,7 +24,7 @@ public sealed class AreaValueConverter : IValueConverter
             .ToOutputString(Properties.Settings.Default.AreaSignificantDigits);
     }
 
-    object IValueConverter.ConvertBack(object value, Type targetTypes, object parameter, CultureInfo culture)
+    object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
         // A bare number takes this unit: square centimetres in metric regions, square inches
         // otherwise.

@@ -34,12 +34,12 @@ public class EnumToDescriptionConverter : IValueConverter
 
         if (memInfo is { Length: > 0 })
         {
-            // Then the one from FenneMex, read through its DescriptionAttribute base.
+            // Then the one from FenneMex.
             var attributes = (FenneMex.LocalizedDescriptionAttribute[])memInfo[0].GetCustomAttributes(typeof(FenneMex.LocalizedDescriptionAttribute), false);
 
             if (attributes is { Length: > 0 })
             {
-                return ((DescriptionAttribute)attributes[0]).Description;
+                return attributes[0].Description;
             }
         }
 
@@ -55,8 +55,7 @@ public class EnumToDescriptionConverter : IValueConverter
         }
 
         var myEnum = (Enum)value;
-        var description = GetDescription(myEnum);
-        return description;
+        return GetDescription(myEnum);
     }
 
     /// <summary>

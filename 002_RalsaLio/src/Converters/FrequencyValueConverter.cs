@@ -34,11 +34,11 @@ public sealed class FrequencyValueConverter : IValueConverter
         // Only digits, dots, commas and minus signs count as a bare number; anything else must
         // carry its own unit for parsing.
         var testPattern = new Regex("^[0-9.,-]+$");
-        var forceTmpIn = value is Frequency frequency ? frequency : testPattern.IsMatch(input: value.ToString().Trim()) ? Frequency.Parse(value.ToString().Trim() + abbreviation, CultureInfo.CurrentCulture) : Frequency.Parse(value.ToString().Trim(),
+        var frequencyTmpIn = value is Frequency frequency ? frequency : testPattern.IsMatch(input: value.ToString().Trim()) ? Frequency.Parse(value.ToString().Trim() + abbreviation, CultureInfo.CurrentCulture) : Frequency.Parse(value.ToString().Trim(),
 #pragma warning restore IDE0057 // Use range operator
             CultureInfo.CurrentCulture);
 
         // Megahertz is the one stored unit for frequency.
-        return forceTmpIn.Unit == FrequencyUnit.Megahertz ? forceTmpIn : forceTmpIn.ToUnit(FrequencyUnit.Megahertz);
+        return frequencyTmpIn.Unit == FrequencyUnit.Megahertz ? frequencyTmpIn : frequencyTmpIn.ToUnit(FrequencyUnit.Megahertz);
     }
 }

@@ -24,7 +24,7 @@ public sealed class LengthFootValueConverter : IValueConverter
             .ToOutputStringLargeLength(Properties.Settings.Default.LengthFootMeterSignificantDigits);
     }
 
-    object IValueConverter.ConvertBack(object value, Type targetTypes, object parameter, CultureInfo culture)
+    object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
         // A bare number is taken as metres in metric regions and as feet otherwise.
         var abbreviation = Static.CurrentRegion.IsMetric

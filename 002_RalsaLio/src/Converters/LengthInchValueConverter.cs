@@ -23,7 +23,7 @@ public sealed class LengthInchValueConverter : IValueConverter
             .ToOutputString(Properties.Settings.Default.LengthInchMillimeterSignificantDigits);
     }
 
-    object IValueConverter.ConvertBack(object value, Type targetTypes, object parameter, CultureInfo culture)
+    object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
         // A bare number is taken as centimetres in metric regions and as inches otherwise.
         var abbreviation = Static.CurrentRegion.IsMetric

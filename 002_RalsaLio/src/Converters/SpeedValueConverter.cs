@@ -34,11 +34,11 @@ public sealed class SpeedValueConverter : IValueConverter
         // Anything beyond digits, dots, commas and minus must carry its own unit, or Speed.Parse
         // throws.
         var testPattern = new Regex("^[0-9.,-]+$");
-        var forceTmpIn = value is Speed speed ? speed : testPattern.IsMatch(input: value.ToString().Trim()) ? Speed.Parse(value.ToString().Trim() + abbreviation, CultureInfo.CurrentCulture) : Speed.Parse(value.ToString().Trim(),
+        var speedTmpIn = value is Speed speed ? speed : testPattern.IsMatch(input: value.ToString().Trim()) ? Speed.Parse(value.ToString().Trim() + abbreviation, CultureInfo.CurrentCulture) : Speed.Parse(value.ToString().Trim(),
 #pragma warning restore IDE0057 // Use range operator
             CultureInfo.CurrentCulture);
 
         // Miles per hour is the one stored unit; "100 km/h" comes back as about 62.1 mph.
-        return forceTmpIn.Unit == SpeedUnit.MilePerHour ? forceTmpIn : forceTmpIn.ToUnit(SpeedUnit.MilePerHour);
+        return speedTmpIn.Unit == SpeedUnit.MilePerHour ? speedTmpIn : speedTmpIn.ToUnit(SpeedUnit.MilePerHour);
     }
 }

@@ -29,11 +29,11 @@ internal class EnumExtension
 #pragma warning restore CA2201
 
         var array = Enum.GetValues(type);
-        var enumarableOut = new List<T>(array.Length);
+        var enumerableOut = new List<T>(array.Length);
         // Each value is read as int and parsed back by its number, so every enum used here needs
         // an int underlying type.
         foreach (int element in array)
-            enumarableOut.Add(item: (T)Enum.Parse(type, element.ToString(CultureInfo.InvariantCulture), ignoreCase: true));
-        return enumarableOut;
+            enumerableOut.Add(item: (T)Enum.Parse(type, element.ToString(CultureInfo.InvariantCulture), ignoreCase: true));
+        return enumerableOut;
     }
 }

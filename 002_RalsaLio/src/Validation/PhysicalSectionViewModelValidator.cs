@@ -9,7 +9,7 @@ public class PhysicalSectionViewModelValidator : ValidationRule
 
         if (input is not PhysicalSectionViewModel)
         {
-            return new(false, "PhysicalSectionViewModel is not the source object"); ;
+            return new(false, "PhysicalSectionViewModel is not the source object");
         }
 
         StringBuilder errorMessages = new();

@@ -246,8 +246,8 @@ namespace RalsaLio.ViewModels
                 return;
             }
 
-            foreach (var n in Element.PhysicalSections)
-                physicalSections.Add(new PhysicalSectionViewModel(n));
+            foreach (var node in Element.PhysicalSections)
+                physicalSections.Add(new PhysicalSectionViewModel(node));
 
             if (!physicalSections.Any())
             {

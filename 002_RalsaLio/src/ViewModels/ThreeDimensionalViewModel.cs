@@ -243,7 +243,7 @@ namespace RalsaLio.ViewModels
                 Visual3DObjects.Add(new DefaultLights());
             }
 
-            double mp = Antenna.Boom.MountPoint.Value;
+            double mountPoint = Antenna.Boom.MountPoint.Value;
             // With no exposed boom the mast width falls back to 6. Otherwise the widest section
             // tube covering the mount point is used, or 3 inches if none covers it; every Z offset
             // of the mast, support lines and direction arrows is derived from this value.
@@ -255,26 +255,25 @@ namespace RalsaLio.ViewModels
                     .Max()
                     .Value : 6;
 
-            DrawMast(mp, boomDiameterAtMountPoint);
+            DrawMast(mountPoint, boomDiameterAtMountPoint);
             DrawBoom(boomDiameterAtMountPoint);
             DrawElements();
-            DrawTurningRadius(mp);
+            DrawTurningRadius(mountPoint);
         }
 
-        private void DrawMast(double mp, double boomDiameterAtMountPoint)
+        private void DrawMast(double mountPoint, double boomDiameterAtMountPoint)
         {
             PipeVisual3D pipeVisual3D = new()
             {
                 Fill = DrawingColorToMediaBrush(Settings.Default.MastColor),
                 Diameter = boomDiameterAtMountPoint,
                 InnerDiameter = 0,
-                Point1 = new Point3D(mp, -boomDiameterAtMountPoint, -50),
-                Point2 = new Point3D(mp, -boomDiameterAtMountPoint, 50),
+                Point1 = new Point3D(mountPoint, -boomDiameterAtMountPoint, -50),
+                Point2 = new Point3D(mountPoint, -boomDiameterAtMountPoint, 50),
                 ThetaDiv = 64,
                 Visible = true
             };
-            PipeVisual3D pipe = pipeVisual3D;
-            Visual3DObjects.Add(pipe);
+            Visual3DObjects.Add(pipeVisual3D);
         }
 
         private void DrawBoom(double boomDiameterAtMountPoint)
@@ -314,7 +313,7 @@ namespace RalsaLio.ViewModels
             // The Where uses the director-side point, mount point plus support. If no physical
             // section contains it, the first section stands in, so the line end still gets a
             // radius.
-            double elementRadiusAtMountPointPlusSupport = Antenna.Boom.PhysicalSections
+            double boomRadiusAtDirectorSupport = Antenna.Boom.PhysicalSections
                 .Where(a => a.Item.Interval.Contains(Antenna.Boom.MountPoint + Antenna.Boom.DirectorSupport))
                 .DefaultIfEmpty(Antenna.Boom.Sections.PhysicalSections.First())
                 .Select(a => a.Item.Tube.EquivalentRadius)
@@ -323,7 +322,7 @@ namespace RalsaLio.ViewModels
             {
                 Points = [
                         new Point3D(Antenna.Boom.MountPoint.Value, -boomDiameterAtMountPoint, 30),
-                        new Point3D((Antenna.Boom.MountPoint + Antenna.Boom.DirectorSupport).Value, 0, elementRadiusAtMountPointPlusSupport)
+                        new Point3D((Antenna.Boom.MountPoint + Antenna.Boom.DirectorSupport).Value, 0, boomRadiusAtDirectorSupport)
                     ]
             };
             Visual3DObjects.Add(line);
@@ -338,7 +337,7 @@ namespace RalsaLio.ViewModels
 
             // The Where uses the reflector-side point, mount point minus support, where the line
             // ends.
-            double elementRadiusAtMountPointPlusSupport = Antenna.Boom.PhysicalSections
+            double boomRadiusAtReflectorSupport = Antenna.Boom.PhysicalSections
                 .Where(a => a.Item.Interval.Contains(Antenna.Boom.MountPoint - Antenna.Boom.ReflectorSupport))
                 .DefaultIfEmpty(Antenna.Boom.Sections.PhysicalSections.First())
                 .Select(a => a.Item.Tube.EquivalentRadius).Max().Value;
@@ -346,7 +345,7 @@ namespace RalsaLio.ViewModels
             {
                 Points = [
                         new Point3D(Antenna.Boom.MountPoint.Value, -boomDiameterAtMountPoint, 30),
-                        new Point3D((Antenna.Boom.MountPoint - Antenna.Boom.ReflectorSupport).Value, 0, elementRadiusAtMountPointPlusSupport)
+                        new Point3D((Antenna.Boom.MountPoint - Antenna.Boom.ReflectorSupport).Value, 0, boomRadiusAtReflectorSupport)
                     ]
             };
             Visual3DObjects.Add(line);
@@ -539,7 +538,7 @@ namespace RalsaLio.ViewModels
         private void DrawElementPhysicalSections(Element element, double elementLocationOnBoom, double translateZAmount)
         {
             int n = 0;
-            foreach (var physicalSections in element.Sections.PhysicalSections)
+            foreach (var physicalSection in element.Sections.PhysicalSections)
             {
                 // Element sections cycle through three colours by index, and boom sections
                 // alternate between two, so adjacent tubes stay distinguishable.
@@ -550,11 +549,11 @@ namespace RalsaLio.ViewModels
                         : DrawingColorToMediaBrush(Settings.Default.ElementTertiaryColor);
                 // Each physical section is drawn twice, the second call passing true for the
                 // mirrored flag, giving both halves of the element from one section list.
-                var tube0 = RalsaLio.Models.TubeVisual3D.TubeVisual3DFactory.Create(physicalSections.Item, color, true, false,
+                var tube0 = RalsaLio.Models.TubeVisual3D.TubeVisual3DFactory.Create(physicalSection.Item, color, true, false,
                     elementLocationOnBoom, translateZAmount, DisplayCutawayTubes);
                 Visual3DObjects.Add(tube0);
 
-                var tube1 = RalsaLio.Models.TubeVisual3D.TubeVisual3DFactory.Create(physicalSections.Item, color, true, true,
+                var tube1 = RalsaLio.Models.TubeVisual3D.TubeVisual3DFactory.Create(physicalSection.Item, color, true, true,
                     elementLocationOnBoom, translateZAmount, DisplayCutawayTubes);
                 Visual3DObjects.Add(tube1);
                 n++;
@@ -605,30 +604,30 @@ namespace RalsaLio.ViewModels
 
             foreach (var elementSection in elementSections)
             {
-                var boomRadius = element.Sections.PhysicalSections
+                var elementRadius = element.Sections.PhysicalSections
                     .Where(a => a.Item.Interval.Contains(elementSection.Start))
                     .DefaultIfEmpty(element.Sections.PhysicalSections.First())
                     .Select(a => a.Item.Tube.EquivalentRadius).Max().Value;
                 // The label is placed at the lift height minus the element tube radius at the
                 // section start.
-                double translateZPlusBoomAmount = translateZAmount - boomRadius;
+                double labelZ = translateZAmount - elementRadius;
 
-                string n = string.Empty;
+                string labelText = string.Empty;
                 if (DisplaySectionDetails)
                 {
-                    n = $"{elementSection.CombinedStress.ToOutputString(2)}{Environment.NewLine}{elementSection.Description}{Environment.NewLine}{elementSection.Interval}";
+                    labelText = $"{elementSection.CombinedStress.ToOutputString(2)}{Environment.NewLine}{elementSection.Description}{Environment.NewLine}{elementSection.Interval}";
                 }
                 else
                 {
-                    n = $"{elementSection.CombinedStress.ToOutputString(2)}";
+                    labelText = $"{elementSection.CombinedStress.ToOutputString(2)}";
                 }
 
                 if (elementSection.CombinedStress.CompareTo(Pressure.Zero) != 0)
                 {
                     BillboardTextItem pin = new()
                     {
-                        Text = n,
-                        Position = new Point3D(elementLocationOnBoom, elementSection.Start.Value, translateZPlusBoomAmount),
+                        Text = labelText,
+                        Position = new Point3D(elementLocationOnBoom, elementSection.Start.Value, labelZ),
                     };
                     // Offsets step down by 15 per section, zero-stress ones included, giving 40,
                     // 55, 70 and so on; a skipped label still moves the next one.
@@ -639,7 +638,7 @@ namespace RalsaLio.ViewModels
             }
         }
 
-        private void DrawTurningRadius(double mp)
+        private void DrawTurningRadius(double mountPoint)
         {
             // A zero or negative radius draws nothing, since the ring's inner radius is the outer
             // radius minus 1.
@@ -651,7 +650,7 @@ namespace RalsaLio.ViewModels
             PieSliceVisual3D visual3D = new()
             {
                 Fill = DrawingColorToMediaBrush(Settings.Default.RadiusColor),
-                Center = new Point3D(mp, 0, 0),
+                Center = new Point3D(mountPoint, 0, 0),
                 OuterRadius = Antenna.Radius.Value,
                 InnerRadius = Antenna.Radius.Value - 1,
                 StartAngle = 0,
@@ -668,7 +667,7 @@ namespace RalsaLio.ViewModels
             BillboardTextItem pin = new()
             {
                 Text = Resources.Radius + Environment.NewLine + Antenna.Radius.ToString("s2", CultureInfo.CurrentCulture),
-                Position = new Point3D(mp, Antenna.Radius.Value, 0)
+                Position = new Point3D(mountPoint, Antenna.Radius.Value, 0)
             };
             DrawBillboard(pin, 40);
         }

@@ -286,8 +286,7 @@ public class YMViewModelBase : ObservableRecipient, INotifyDirtyData
         }
 
         // Reads the property from this instance even though the type comes from source.
-        object value = propertyInfo.GetValue(this, null);
-        return value;
+        return propertyInfo.GetValue(this, null);
     }
 
     private void RaiseDataChanged(string propertyName)

@@ -87,7 +87,7 @@ public class RectangleTubeVisual3D : TubeVisual3DBase
             this.Point2);
 
         // The outer and inner rectangles joined into one polygon, which closes the annular end.
-        Point[] innerTop1 = [
+        Point[] innerTop = [
             new (radiusx, radiusy), 
             new (-radiusx, radiusy),
             new (-radiusx, -radiusy),
@@ -100,22 +100,22 @@ public class RectangleTubeVisual3D : TubeVisual3DBase
             new (radiusx - Thickness, radiusy - Thickness)];
         // Each end is added with both normal directions so it can be seen from either side.
         meshOuterBuilder.AddPolygon(
-            innerTop1,
+            innerTop,
             new Vector3D(0, -1, 0), 
             new Vector3D(0, 0, 1),
             this.Point1);
         meshOuterBuilder.AddPolygon(
-            innerTop1,
+            innerTop,
             new Vector3D(0, -1, 0),
             new Vector3D(0, 0, 1),
             this.Point2);
         meshOuterBuilder.AddPolygon(
-            innerTop1,
+            innerTop,
             new Vector3D(0, 1, 0),
             new Vector3D(0, 0, 1),
             this.Point1);
         meshOuterBuilder.AddPolygon(
-            innerTop1,
+            innerTop,
             new Vector3D(0, 1, 0),
             new Vector3D(0, 0, 1),
             this.Point2);

@@ -86,7 +86,7 @@ public class SquareTubeVisual3D : TubeVisual3DBase
 
         // The outer and inner rings in a single outline, used to close the ends between the two
         // walls.
-        Point[] innerTop1 = [
+        Point[] innerTop = [
             new (radius, radius), 
             new (-radius, radius),
             new (-radius, -radius),
@@ -100,22 +100,22 @@ public class SquareTubeVisual3D : TubeVisual3DBase
         // Each end cap is added twice, with opposite normals, so it shows from either side
         // whatever the winding order.
         meshOuterBuilder.AddPolygon(
-            innerTop1,
+            innerTop,
             new Vector3D(0, -1, 0), 
             new Vector3D(0, 0, 1),
             this.Point1);
         meshOuterBuilder.AddPolygon(
-            innerTop1,
+            innerTop,
             new Vector3D(0, -1, 0),
             new Vector3D(0, 0, 1),
             this.Point2);
         meshOuterBuilder.AddPolygon(
-            innerTop1,
+            innerTop,
             new Vector3D(0, 1, 0),
             new Vector3D(0, 0, 1),
             this.Point1);
         meshOuterBuilder.AddPolygon(
-            innerTop1,
+            innerTop,
             new Vector3D(0, 1, 0),
             new Vector3D(0, 0, 1),
             this.Point2);
